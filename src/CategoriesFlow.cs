@@ -204,7 +204,7 @@ public class CategoriesFlow : GameFlow
     {
         FlowController.instance.SetFlow(FlowController.Flow.Results);
 
-        int startOffset = Get(FlowController.LocalSettingInt.DefaultStartIndex);
+        int startOffset = Get<int>(FlowController.LocalSettingInt.DefaultStartIndex);
         // Moves the default start index forward by one so the next game begins from a different
         // offset.
         Set(FlowController.LocalSettingInt.DefaultStartIndex, startOffset + 1);

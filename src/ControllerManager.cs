@@ -25,14 +25,16 @@ public class ControllerManager : MonoBehaviour
         Right,
         Up,
         Down,
-        A,
-        B,
-        X,
-        Y,
-        L,
-        R,
+        Digital0,
+        Digital1,
+        Digital2,
+        Digital3,
+        Shoulder0,
+        Shoulder1,
         SIZE
     }
+
+    public const int CONTROL_COUNT = (int)ControlTypes.SIZE;
 
     public enum JoystickTypes
     {

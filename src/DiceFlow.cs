@@ -180,7 +180,7 @@ public class DiceFlow : GameFlow
 
         if (step >= 0)
         {
-            int index = Get(DiceInt.StartPlayerIndex);
+            int index = Get<int>(DiceInt.StartPlayerIndex);
 
             // Wraps the step around the players who still have dice; throws on division by zero if
             // none remain.

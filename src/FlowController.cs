@@ -116,7 +116,7 @@ public class FlowController : MonoBehaviour
     private IconData _iconData;
 
     [SerializeField]
-    private GameDatas _gameData;
+    private GameDatas.GameDatas _gameData;
 
     private int _playerId = -1;
 
@@ -236,7 +236,7 @@ public class FlowController : MonoBehaviour
         }
     }
 
-    public GameDatas gameData
+    public GameDatas.GameDatas gameData
     {
         get
         {
@@ -890,7 +890,7 @@ public class FlowController : MonoBehaviour
     /// <summary>
     /// This will show the dialog on all instances of this application.
     /// </summary>
-    public void RequestDialog(bool isShow, bool isError, string message)
+    public void RequestDialog(bool isShow, bool isError = false, string message = "")
     {
         OnDialog(isShow, isError, message);
     }

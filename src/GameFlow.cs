@@ -155,7 +155,7 @@ public abstract class GameFlow : MonoBehaviour
         FlowController.instance.QueueProperty(GetGame(), enumVal, val, index);
     }
 
-    protected T Get<T>(System.Enum enumVal, T defaultValue)
+    protected T Get<T>(System.Enum enumVal, T defaultValue = default)
     {
         return FlowController.instance.GetProperty(GetGame(), enumVal, defaultValue);
     }
@@ -203,7 +203,7 @@ public abstract class GameFlow : MonoBehaviour
         return UnityWebRequest.Post(baseUrl, form);
     }
 
-    protected void ValidatePostData(UnityWebRequest www, out string output, out bool isError, bool isEmptyError)
+    protected void ValidatePostData(UnityWebRequest www, out string output, out bool isError, bool isEmptyError = true)
     {
         output = string.Empty;
         isError = false;

@@ -23,6 +23,7 @@ public class PhotonManager : MonoBehaviourPunCallbacks
 		Disconnected,
 		Connected,
 		InLobby,
+		InRoomBegin,
 		InRoom
 	}
 

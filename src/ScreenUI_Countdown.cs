@@ -63,14 +63,14 @@ public class ScreenUI_Countdown : ScreenUI
 			switch (game)
             {
 				case GameType.Verboten:
-					// Team is read for the local player; the Verboten tip appears only for teams
-					// A, B and Shared.
+					// Team is read for the local player; the Verboten tip appears only for the
+					// teams that buzz: Buzzer, BuzzerLocal and Shared.
 					VerbotenFlow.Team team = (VerbotenFlow.Team)FlowController.instance.GetProperty(GameType.Verboten, FlowController.SettingInt.Team, 0, playerId);
 
 					switch (team)
                     {
-						case VerbotenFlow.Team.A:
-						case VerbotenFlow.Team.B:
+						case VerbotenFlow.Team.Buzzer:
+						case VerbotenFlow.Team.BuzzerLocal:
 						case VerbotenFlow.Team.Shared:
 							tip = "You can \"buzz\" by pressing any key";
 							break;

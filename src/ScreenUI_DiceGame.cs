@@ -296,12 +296,11 @@ public class ScreenUI_DiceGame : ScreenUI
                     {
 						if (offlineIds.Contains(_playerUis[i].playerData.id))
                         {
-							// During rolls, only offline players still idle or rolling get a
-							// force-roll button.
+							// During rolls, only offline players who have not rolled yet (their
+							// dice slots still show) get a force-roll button.
 							switch (_playerUis[i].state)
                             {
-								case DicePlayerUi.State.Idle:
-								case DicePlayerUi.State.Rolling:
+								case DicePlayerUi.State.Slot:
 									AddForceSkip(_playerUis[i].playerData.id, round);
 									break;
                             }

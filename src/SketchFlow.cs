@@ -150,7 +150,7 @@ public class SketchFlow : GameFlow
 
 		FlowController.instance.SetFlow(
 			FlowController.Flow.WrapUp,
-			serverSet: false);
+			overrideDriver: false);
 	}
 
 	protected override void OnClearKeys()
@@ -245,7 +245,7 @@ public class SketchFlow : GameFlow
 			FlowController.instance.RequestDialog(false, false, string.Empty);
 
 			//Continue
-			FlowController.instance.SetFlow(FlowController.Flow.TeamSelect, serverSet: false);
+			FlowController.instance.SetFlow(FlowController.Flow.TeamSelect, overrideDriver: false);
 		}
 	}
 

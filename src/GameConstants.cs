@@ -1,0 +1,23 @@
+/// <summary>
+/// Values shared by the general components.
+/// </summary>
+public static class GameConstants
+{
+	#region Constants
+	/// <summary>
+	/// Marks "no pointer". Pointer ids are small numbers (the mouse uses negative ones, touches
+	/// count up from zero), so the lowest int is never one of them.
+	/// </summary>
+	public const int INVALID_TOUCH_ID = int.MinValue;
+	#endregion
+
+	#region Enums
+	/// <summary>
+	/// The clocks that UtilsTime can adjust a frame's delta time for.
+	/// </summary>
+	public enum TimeTypes
+	{
+		Global
+	}
+	#endregion
+}
