@@ -1128,7 +1128,7 @@ public class FlowController : MonoBehaviour
             QueueProperty(SettingInt.InGamePlayerCount, 0);
 
             GameType game = GetGame();
-            QueueProperty(game, GameFlow.GameInt.Started, 0);
+            QueueProperty(game, GameFlow.GameInt.Started, 0, InvalidIndex);
             GameFlow gameFlow = GetGameFlow(game);
             if (gameFlow != null)
             {

@@ -31,6 +31,10 @@ namespace UnityEngine.Networking
         readonly string url;
         readonly WWWForm form;
         UnityWebRequestAsyncOperation operation;
+        static int _pending;
+
+        // Requests sent and not answered yet (engine-internal: a fast-stepping host waits on them).
+        public static int pendingCount => System.Threading.Volatile.Read(ref _pending);
 
         UnityWebRequest(string url, WWWForm form) { this.url = url; this.form = form; }
 
@@ -48,6 +52,7 @@ namespace UnityEngine.Networking
         {
             if (operation != null) throw new InvalidOperationException("The request was already sent.");
             operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            System.Threading.Interlocked.Increment(ref _pending);
             Task.Run(async () =>
             {
                 try
@@ -67,7 +72,7 @@ namespace UnityEngine.Networking
                     isNetworkError = true;
                     error = e is TaskCanceledException ? "Request timeout" : e.Message;
                 }
-                finally { operation.isDone = true; }
+                finally { operation.isDone = true; System.Threading.Interlocked.Decrement(ref _pending); }
             });
             return operation;
         }

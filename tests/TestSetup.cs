@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+// The engine and Photon stand-ins keep their world in static state: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Before any test: saves go to a temporary folder, and the card server runs on a free port.
+/// </summary>
+static class TestSetup
+{
+	public static CardServer cardServer;
+
+	[ModuleInitializer]
+	internal static void Init()
+	{
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId));
+		Environment.SetEnvironmentVariable("CARD_SERVER_FLAGS", Path.Combine(Path.GetTempPath(), "game-tests-flags-" + Environment.ProcessId + ".txt"));
+		cardServer = CardServer.Start(0);
+		Environment.SetEnvironmentVariable("CARD_SERVER_URL", cardServer.Url);
+	}
+
+	/// <summary>
+	/// Deletes every save and setting, as on a first start.
+	/// </summary>
+	public static void ClearSaves()
+	{
+		string path = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
+		if (Directory.Exists(path))
+		{
+			Directory.Delete(path, true);
+		}
+	}
+}
