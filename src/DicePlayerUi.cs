@@ -105,9 +105,9 @@ public class DicePlayerUi : PoolableUI
 		// refresh.
 		if (_lastState != state) 
         {
-			_lastState = state;
-			// ClearAll resets _lastState to None, so it is set again right after.
+			// ClearAll resets _lastState to None, so it is set right after.
 			ClearAll();
+			_lastState = state;
 			switch (state) 
             {
 			    case State.Out: 
