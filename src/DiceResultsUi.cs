@@ -119,14 +119,15 @@ public class DiceResultsUi : MonoBehaviour
     }
 
 	/// <summary>
-	/// Keeps a reference to the caller's list; SetForceSkipEnabled clears that same list.
+	/// Keeps a reference to the caller's list, for the next loser to be checked against; the force
+	/// skip shows only while the loser is in it.
 	/// </summary>
 	public void RefreshForceSkip(List<int> offlineIds) 
     {
         _lastOfflineList = offlineIds;
+        _forceSkipEnableHandle.SetActive(_lastOfflineList.Contains(_losingId));
         if (_lastOfflineList.Contains(_losingId)) 
         {
-            SetForceSkipEnabled(true);
             // The button name carries the loser's id for the press handler.
             _forceSkipButtonUi.buttonName = _losingId.ToString();
         }

@@ -146,6 +146,8 @@ public class ScreenUI_DiceGame : ScreenUI
 		RebuildBasicUI();
 
 		int playerId = FlowController.instance.playerId;
+		// Kept so RefreshOfflineIds can offer a force wager for this player.
+		_wagerId = wagerPlayer.id;
 
 		// The acting player gets the wager panel; others see the last wager and a pending bubble
 		// over the acting player.
@@ -165,8 +167,6 @@ public class ScreenUI_DiceGame : ScreenUI
 			if (wagerPlayer != null)
             {
 				PlaceBubble(Bubble.Pending, wagerPlayer.id);
-				// Kept so RefreshOfflineIds can offer a force wager for this player.
-				_wagerId = wagerPlayer.id;
 			}
 		}
     }
