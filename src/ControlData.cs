@@ -168,6 +168,7 @@ public abstract class ControlData
             if (_controlState == ControlStates.None)
             {
                 _controlState = ControlStates.Down;
+                _controlDuration = 0f;
             }
             else
             {

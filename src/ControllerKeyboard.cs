@@ -60,11 +60,11 @@ public class ControllerKeyboard : MonoBehaviour, IController
 		{
 			if (control0.IsNewerThan(control1))
 			{
-				control0.SetOverrideState(ControlData.ControlStates.None);
+				control1.SetOverrideState(ControlData.ControlStates.None);
 			}
 			else
 			{
-				control1.SetOverrideState(ControlData.ControlStates.None);
+				control0.SetOverrideState(ControlData.ControlStates.None);
 			}
 		}
 	}

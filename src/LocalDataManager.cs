@@ -340,7 +340,7 @@ public class LocalDataManager : MonoBehaviour
         return GetVector3(key, -Vector3.one, filename);
     }
 
-    public Vector2 GetVector3(string key, Vector3 defaultValue, string filename = "")
+    public Vector3 GetVector3(string key, Vector3 defaultValue, string filename = "")
     {
         Vector3 result = GetVector2(key, defaultValue, filename);
         result.z = GetFloat(key + VECTOR_SUFFIX_Z, defaultValue.z, filename);

@@ -187,12 +187,15 @@ namespace UnityEngine
         A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         UpArrow, DownArrow, RightArrow, LeftArrow,
         LeftShift, RightShift, LeftControl, RightControl, LeftAlt, RightAlt,
+        JoystickButton0, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4,
+        JoystickButton5, JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9,
     }
 
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         static readonly bool[] mouse = new bool[3];
+        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static readonly Dictionary<string, KeyCode> names = new Dictionary<string, KeyCode>
         {
             ["backspace"] = KeyCode.Backspace, ["tab"] = KeyCode.Tab, ["return"] = KeyCode.Return, ["enter"] = KeyCode.Return,
@@ -211,6 +214,8 @@ namespace UnityEngine
             else if (held.Add(key)) down.Add(key);
         }
         public static void SetMouseButton(int button, bool isHeld) => mouse[button] = isHeld;
+        // Host side: the value of an axis named in the input settings (a gamepad's sticks and d-pad).
+        public static void SetAxis(string axis, float value) => axes[axis] = value;
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKey(string name) => GetKey(KeyFromName(name));
@@ -218,7 +223,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => button >= 0 && button < mouse.Length && mouse[button];
         public static bool anyKey => held.Count > 0 || mouse.Any(b => b);
 
-        public static float GetAxisRaw(string axis) => axis switch
+        public static float GetAxisRaw(string axis) => axes.TryGetValue(axis, out float value) ? value : axis switch
         {
             "Horizontal" => Axis(KeyCode.RightArrow, KeyCode.D, KeyCode.LeftArrow, KeyCode.A),
             "Vertical" => Axis(KeyCode.UpArrow, KeyCode.W, KeyCode.DownArrow, KeyCode.S),
@@ -233,6 +238,8 @@ namespace UnityEngine
             if (names.TryGetValue(name, out var key)) return key;
             if (name.Length == 1 && name[0] >= 'a' && name[0] <= 'z') return KeyCode.A + (name[0] - 'a');
             if (name.Length == 1 && name[0] >= '0' && name[0] <= '9') return KeyCode.Alpha0 + (name[0] - '0');
+            if (name.StartsWith("joystick button ") && int.TryParse(name.Substring(16), out int button) && button >= 0 && button <= 9)
+                return KeyCode.JoystickButton0 + button;
             throw new ArgumentException($"Input Key named: {name} is unknown");
         }
 
@@ -242,6 +249,7 @@ namespace UnityEngine
             held.Clear();
             down.Clear();
             Array.Clear(mouse, 0, mouse.Length);
+            axes.Clear();
             mousePosition = Vector3.zero;
         }
     }

@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static ComponentsMotionTests;
+
+/// <summary>The rest: world light, cameras, tags, a character and UI helpers.</summary>
+public class ComponentsSceneTests
+{
+	class Mover : BasicCharacterController
+	{
+		public void Push(Vector3 velocity) => _velocity = velocity;
+	}
+
+	[Fact]
+	public void TheLightTakesTheSelectedGamesColour()
+	{
+		TestSetup.ClearSaves();
+		Scene.Build();
+		var player = new Player();
+		player.Wait(0.5f);
+		Light light = Object.FindObjectOfType<WorldManager>().GetComponentsInChildren<Light>()[0];
+		player.Press("offline");
+		player.Type("1", "Ann");
+		player.Press("next");
+		player.Wait(0.5f);
+		Assert.Equal(Color.white, light.color);
+		player.Press("2");
+		player.Wait(0.5f);
+		Assert.InRange(light.color.r, 0.35f, 0.9f);
+		player.Wait(0.6f);
+		Assert.Equal(FlowController.instance.gameData.GetData(GameType.Categories).color, light.color);
+		Assert.Empty(player.TakeExceptions());
+	}
+
+	[Fact]
+	public void CamerasTagsAndACharacter()
+	{
+		PlayerLoop.Reset();
+		var cameras = new GameObject("cameras").AddComponent<CameraManager>();
+		cameras.mainCamera = cameras.gameObject.AddComponent<Camera>();
+		cameras.transform.position = new Vector3(1f, 2f, 3f);
+		var lines = cameras.fxWindlines = cameras.gameObject.AddComponent<ParticleSystem>();
+		Assert.True(CameraManager.instance == cameras && cameras.activeCamera == cameras.mainCamera);
+		Assert.Equal(new Vector3(1f, 2f, 3f), cameras.mainCameraPosition);
+		cameras.PlayWindlines(true);
+		Assert.True(lines.isPlaying);
+		cameras.PlayWindlines(false);
+		Assert.True(lines.isStopped);
+
+		var body = new GameObject("body");
+		body.SetActive(false);
+		var arm = new GameObject("arm").AddComponent<CollisionTag>();
+		arm.transform.SetParent(body.transform);
+		var owner = body.AddComponent<CollisionTagOwner>();
+		var mover = body.AddComponent<Mover>();
+		body.SetActive(true);
+		Assert.True(body.GetComponent<CollisionTag>().owner == owner && arm.owner == owner);
+		mover.Push(new Vector3(1f, 0f, -2f));
+		Run(0.2f);
+		Assert.True(new Vector3(0.2f, 0f, -0.4f) == body.transform.position);
+	}
+
+	[Fact]
+	public void UiHelpersAspectFramerateOutlineAndTexts()
+	{
+		PlayerLoop.Reset();
+		var canvas = new GameObject("canvas");
+		canvas.AddComponent<CanvasScaler>();
+		var panel = new GameObject("panel");
+		panel.transform.SetParent(canvas.transform);
+		var rate = panel.AddComponent<Text>();
+		canvas.AddComponent<FramerateUI>().textUI = rate;
+		canvas.AddComponent<ForceAspectUI>().aspect = 0.5f;
+		Run(0.58f);
+		AspectRatioFitter fitter = panel.GetComponent<AspectRatioFitter>();
+		Assert.True(fitter.aspectMode == AspectRatioFitter.AspectMode.HeightControlsWidth && fitter.aspectRatio == 0.5f);
+		Assert.Equal("", rate.text);
+		Run(0.02f);
+		Assert.Equal("50", rate.text);
+
+		var outline = panel.AddComponent<OutlineThick>();
+		outline.effectDistance = new Vector2(2f, 3f);
+		var mesh = new VertexHelper();
+		List<UIVertex> verts = new List<UIVertex> { new UIVertex { position = Vector3.one, color = Color.white } };
+		mesh.AddUIVertexTriangleStream(verts);
+		outline.ModifyMesh(mesh);
+		mesh.GetUIVertexStream(verts);
+		Vector3[] places = { new Vector3(3f, 1f, 1f), new Vector3(1f, 4f, 1f), new Vector3(-1f, 1f, 1f), new Vector3(1f, -2f, 1f), Vector3.one };
+		Assert.Equal(5, verts.Count);
+		for (int i = 0; i < 5; i++)
+		{
+			Assert.True(places[i] == verts[i].position && verts[i].color.a == (i < 4 ? 128 : 255));
+		}
+
+		var online = panel.AddComponent<OnlineStateUi>();
+		TextMeshProUGUI name = panel.AddComponent<TextMeshProUGUI>(), room = canvas.AddComponent<TextMeshProUGUI>();
+		Set(online, "_roomNameTextUi", room);
+		Set(online, "_playerNameTextUis", new[] { name });
+		online.SetPlayerName("Ann");
+		online.SetRoomName("Local");
+		Assert.True(name.text == "Ann" && room.text == "is in \"Local\"");
+		var count = panel.AddComponent<ResultCountUi>();
+		Set(count, "_countTextUi", name);
+		Set(count, "_descriptionTextUi", room);
+		count.SetCount(3, "cards");
+		Assert.True(name.text == "3" && room.text == "cards");
+	}
+}
