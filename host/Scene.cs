@@ -303,7 +303,7 @@ public static class Scene
 	static int KeyDot(string key)
 	{
 		int dot = key.IndexOf("._", StringComparison.Ordinal);
-		return dot >= 0 ? dot : key.LastIndexOf('.');
+		return dot >= 0 ? dot : key.IndexOf('.');
 	}
 
 	/// <summary>Keys a field by each of its owner's type names (full and short) up the hierarchy.</summary>
