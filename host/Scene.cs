@@ -43,12 +43,12 @@ public static class Scene
 	};
 
 	/// <summary>Display elements: screen, the teams or rounds it shows for, what lies beneath
-	/// (widget types as +Type, buttons by name).</summary>
+	/// (widget types as +Type, or ^Type on the element itself, buttons by name).</summary>
 	static readonly (Type screen, string valid, string content)[] Elements =
 	{
 		(typeof(ScreenUI_TabooGame), "Cluer Buzzer BuzzerLocal Shared", "+MainCardUi"),
 		(typeof(ScreenUI_TabooGame), "Cluer Shared", "correct|skip|next|flag|warning"),
-		(typeof(ScreenUI_TabooGame), "Buzzer BuzzerLocal Shared", "+BuzzerUi|buzzed"),
+		(typeof(ScreenUI_TabooGame), "Buzzer BuzzerLocal Shared", "^BuzzerUi|buzzed"),
 		(typeof(ScreenUI_TabooGame), "Spectator", "+SpectatorCardUi"),
 		(typeof(ScreenUI_CategoryGame), "Game", "+CategoryGameUi"),
 		(typeof(ScreenUI_CategoryGame), "Results", "+CategoryResultsUi"),
@@ -135,7 +135,7 @@ public static class Scene
 		"SpectatorCardUi._cluerParentHandle>_cluersEnableHandle", "SpectatorCardUi._buzzerParentHandle>_buzzersEnableHandle",
 		"SketchSpectateUi._cluerParentHandle>_cluersEnableHandle", "SketchSpectateUi._historyTextUi.text={0}\n{1}",
 		"SketchDrawUi._headerTextUi.text=Word {0}: {1}", "SketchDrawUi._drawButtonUi:ink",
-		"SketchDrawUi._sketchImageUi._isInteractable=true", "BuzzerUi._buttonUi:buzz", "PlayerOptionUi._colorListUi._isIcon=false",
+		"SketchDrawUi._sketchImageUi._isInteractable=true", "BuzzerUi._buttonUi:buzz", "BuzzerUi._buttonUi>_element._enableHandle", "PlayerOptionUi._colorListUi._isIcon=false",
 		$"SketchImageUi._sketchLL.position={PadMin.x},{PadMin.y}", $"SketchImageUi._sketchUR.position={PadMax.x},{PadMax.y}",
 		"CategoryButtonUi._disabledFormatString=<s>{0}</s>",
 		"Faraway.DiceUi._dotEnableHandles>_defaultEnableHandle", "Faraway.DiceUi._dotEnableHandles#6",
@@ -412,10 +412,11 @@ public static class Scene
 				label.AddComponent<TextMeshProUGUI>().text = item.Substring(1);
 				label.transform.SetAsFirstSibling();
 			}
-			else if (item.StartsWith("+"))
+			else if (item.StartsWith("+") || item.StartsWith("^"))
 			{
+				// A ^widget sits on the display element itself, seen by every team.
 				Type type = GameAssembly.GetTypes().First(t => t.Name == item.Substring(1));
-				Component widget = NewObject(type.Name, parent).AddComponent(type);
+				Component widget = (item[0] == '^' ? parent.parent.gameObject : NewObject(type.Name, parent)).AddComponent(type);
 				_laidOut.Add(widget);
 				Process(widget);
 			}
