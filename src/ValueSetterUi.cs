@@ -44,7 +44,7 @@ public class ValueSetterUi : PoolableUI
     /// </summary>
     public int GetValue()
     {
-        var returnValue = _defaultValue;
+        var returnValue = _defaultValue - _displayOffset;
         var parsedValue = -1;
         if (int.TryParse(_inputFieldUi.text, out parsedValue))
         { returnValue = Mathf.Max(0, (parsedValue - _displayOffset)); }
