@@ -39,6 +39,8 @@ public class ScreenUI_TabooGame : ScreenUI
     List<CardUi> _cardUis = new List<CardUi>();
 
     bool _isBuzzing = true;
+
+    bool _isTimeUp;
     #endregion
 
     /// <summary>
@@ -83,6 +85,7 @@ public class ScreenUI_TabooGame : ScreenUI
         }
 
         _flagEnableHandle.SetActive(false);
+        _isTimeUp = false;
     }
 
     /// <summary>
@@ -123,10 +126,11 @@ public class ScreenUI_TabooGame : ScreenUI
     /// </summary>
     protected override void OnUpdate(float deltaTime)
     {
-        // Refresh returns false once the round timer runs out, which ends the round; this is
-        // called every frame while false.
-        if (!_timerUi.Refresh(GameType.Verboten))
+        // Refresh returns false once the round timer runs out, which ends the round once; the
+        // room shows the end only frames later online.
+        if (!_timerUi.Refresh(GameType.Verboten) && !_isTimeUp)
         {
+            _isTimeUp = true;
             FlowController.instance.verbotenFlow.OnTimeExpired();
         }
     }

@@ -333,6 +333,17 @@ public class VerbotenTests
 	}
 
 	[Fact]
+	public void OnlineTheTimeUpAdvancesTheStartIndexOnce()
+	{
+		// The room shows the end frames later online; index 2 and one move give 2 + 1 + 1.
+		Player player = Round("3", timer: 5, online: true);
+		player.Press("correct");
+		player.Wait(10f);
+		player.Press("next");
+		Assert.Contains("Card # | <2> 5", player.Show());
+	}
+
+	[Fact]
 	public void CardsDecodeFromIdWordAndCluesAndBadSlotsAreSkipped()
 	{
 		VerbotenCardData card = VerbotenCardData.DecodeCard("7|Beach|sand,ocean,waves,sun,swim");
