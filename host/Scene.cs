@@ -43,12 +43,12 @@ public static class Scene
 	};
 
 	/// <summary>Display elements: screen, the teams or rounds it shows for, what lies beneath
-	/// (widget types as +Type, buttons by name).</summary>
+	/// (widget types as +Type, or ^Type on the element itself, buttons by name).</summary>
 	static readonly (Type screen, string valid, string content)[] Elements =
 	{
 		(typeof(ScreenUI_TabooGame), "Cluer Buzzer BuzzerLocal Shared", "+MainCardUi"),
 		(typeof(ScreenUI_TabooGame), "Cluer Shared", "correct|skip|next|flag|warning"),
-		(typeof(ScreenUI_TabooGame), "Buzzer BuzzerLocal Shared", "+BuzzerUi|buzzed"),
+		(typeof(ScreenUI_TabooGame), "Buzzer BuzzerLocal Shared", "^BuzzerUi|buzzed"),
 		(typeof(ScreenUI_TabooGame), "Spectator", "+SpectatorCardUi"),
 		(typeof(ScreenUI_CategoryGame), "Game", "+CategoryGameUi"),
 		(typeof(ScreenUI_CategoryGame), "Results", "+CategoryResultsUi"),
@@ -79,7 +79,6 @@ public static class Scene
 		("ScreenUI_PrepMenu", "_offlineEnableHandle", "#Offline: everyone plays on this device"),
 		("ScreenUI_SelectDriver", "", "#Who leads the party?"),
 		("ScreenUI_TeamSelect", "", "#Pick your team"),
-		("ScreenUI_TeamSelect", "_playEnableHandle", "next"),
 		("ScreenUI_TeamSelect", "_backEnableHandle", "back"),
 		("ScreenUI_Countdown", "_readyFader.fadeGroup", "#Ready?"),
 		("ScreenUI_Countdown", "_goFader.fadeGroup", "#Go!"),
@@ -120,8 +119,7 @@ public static class Scene
 		"ScreenUI_Perma._messageHeaderTextUi>_messageEnableHandle", "ScreenUI_Perma._messageTextUi>_messageEnableHandle",
 		"ScreenUI_Perma._pendingEnableHandle.active=false", "ScreenUI_Perma._messageEnableHandle.active=false",
 		"ScreenUI_Perma._popupTextUi>_popupEnableHandle", "ScreenUI_Perma._popupTextUi.text=Sound is {0}: the menu changes it",
-		"ScreenUI_TeamSelect._playButtonUi>_playEnableHandle",
-		"ScreenUI_PrepMenu._playButtonUi:next",
+		"ScreenUI_TeamSelect._playButtonUi>_playEnableHandle", "ScreenUI_TeamSelect._playButtonUi:next", "ScreenUI_PrepMenu._playButtonUi:next",
 		"ScreenUI_Waiting._quips=Stretch your legs.|Time for a snack.|Warm up those vocal cords.|Get comfy.|Hydrate!",
 		"ScreenUI_Countdown._letterTextUi>_letterFader.fadeGroup",
 		"ScreenUI_TabooGame._skipTextUi>_skipEnableHandle", "ScreenUI_TabooGame._flagTextUi>_flagEnableHandle",
@@ -138,7 +136,7 @@ public static class Scene
 		"SpectatorCardUi._cluerParentHandle>_cluersEnableHandle", "SpectatorCardUi._buzzerParentHandle>_buzzersEnableHandle",
 		"SketchSpectateUi._cluerParentHandle>_cluersEnableHandle", "SketchSpectateUi._historyTextUi.text={0}\n{1}",
 		"SketchDrawUi._headerTextUi.text=Word {0}: {1}", "SketchDrawUi._drawButtonUi:ink",
-		"SketchDrawUi._sketchImageUi._isInteractable=true", "BuzzerUi._buttonUi:buzz", "PlayerOptionUi._colorListUi._isIcon=false",
+		"SketchDrawUi._sketchImageUi._isInteractable=true", "BuzzerUi._buttonUi:buzz", "BuzzerUi._buttonUi>_element._enableHandle", "PlayerOptionUi._colorListUi._isIcon=false",
 		$"SketchImageUi._sketchLL.position={PadMin.x},{PadMin.y}", $"SketchImageUi._sketchUR.position={PadMax.x},{PadMax.y}",
 		"CategoryButtonUi._disabledFormatString=<s>{0}</s>",
 		"Faraway.DiceUi._dotEnableHandles>_defaultEnableHandle", "Faraway.DiceUi._dotEnableHandles#6",
@@ -305,7 +303,7 @@ public static class Scene
 	static int KeyDot(string key)
 	{
 		int dot = key.IndexOf("._", StringComparison.Ordinal);
-		return dot >= 0 ? dot : key.LastIndexOf('.');
+		return dot >= 0 ? dot : key.IndexOf('.');
 	}
 
 	/// <summary>Keys a field by each of its owner's type names (full and short) up the hierarchy.</summary>
@@ -415,10 +413,11 @@ public static class Scene
 				label.AddComponent<TextMeshProUGUI>().text = item.Substring(1);
 				label.transform.SetAsFirstSibling();
 			}
-			else if (item.StartsWith("+"))
+			else if (item.StartsWith("+") || item.StartsWith("^"))
 			{
+				// A ^widget sits on the display element itself, seen by every team.
 				Type type = GameAssembly.GetTypes().First(t => t.Name == item.Substring(1));
-				Component widget = NewObject(type.Name, parent).AddComponent(type);
+				Component widget = (item[0] == '^' ? parent.parent.gameObject : NewObject(type.Name, parent)).AddComponent(type);
 				_laidOut.Add(widget);
 				Process(widget);
 			}

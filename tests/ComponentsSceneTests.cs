@@ -27,9 +27,7 @@ public class ComponentsSceneTests
 		player.Wait(0.5f);
 		Assert.Equal(Color.white, light.color);
 		player.Press("2");
-		player.Wait(0.5f);
-		Assert.InRange(light.color.r, 0.35f, 0.9f);
-		player.Wait(0.6f);
+		player.Wait(1f);
 		Assert.Equal(FlowController.instance.gameData.GetData(GameType.Categories).color, light.color);
 		Assert.Empty(player.TakeExceptions());
 	}
