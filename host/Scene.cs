@@ -145,10 +145,11 @@ public static class Scene
 	};
 
 	/// <summary>Persistent listeners: a button's press (or an event at the path) calls a method of
-	/// the component with a fixed argument.</summary>
+	/// the component with a fixed argument (none when the method takes none).</summary>
 	static readonly (string owner, string path, string method, int argument)[] Wires =
 	{
 		("UpDownUi", "_upButtonUi", "Press", 1), ("UpDownUi", "_downButtonUi", "Press", -1),
+		("CategoryUi", "_inputTextUi.onSelect", "OnSelected", 0),
 	};
 
 	/// <summary>Labels of buttons whose name alone reads poorly; others show their name.</summary>
@@ -375,8 +376,7 @@ public static class Scene
 		{
 			object source = Resolve(component, wire.path);
 			UnityEngine.Events.UnityEvent<string> onEvent = source is CustomButtonUI button ? button._buttonEvent : (UnityEngine.Events.UnityEvent<string>)source;
-			MethodInfo method = component.GetType().GetMethod(wire.method);
-			onEvent.AddListener(_ => method.Invoke(component, new object[] { wire.argument }));
+			onEvent.AddPersistentListener(component, wire.method, wire.argument);
 		}
 	}
 

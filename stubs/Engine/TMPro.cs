@@ -1,5 +1,6 @@
 // Plain stand-in for TextMeshPro, not TextMeshPro: text widgets hold their text and colour; the input
-// field raises onValueChanged when its text changes and keeps one focused field.
+// field raises onValueChanged when its text changes and onSelect when it takes the focus, and keeps one
+// focused field.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -19,6 +20,7 @@ namespace TMPro
         static TMP_InputField focused;
         [SerializeField] string m_Text = "";
         public UnityEvent<string> onValueChanged = new UnityEvent<string>();
+        public UnityEvent<string> onSelect = new UnityEvent<string>();
 
         public string text
         {
@@ -33,6 +35,12 @@ namespace TMPro
         }
 
         public bool isFocused => focused == this && isActiveAndEnabled;
-        public override void Select() => focused = this;
+        // Selecting raises onSelect, unless the field is selected already.
+        public override void Select()
+        {
+            if (focused == this) return;
+            focused = this;
+            onSelect.Invoke(m_Text);
+        }
     }
 }

@@ -13,10 +13,33 @@ namespace UnityEngine.Events
     public class UnityEvent<T0>
     {
         [NonSerialized] readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+        // Listeners set in the scene or a prefab: serialized, so a clone calls its own copy of the target.
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
         public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke(T0 arg0) { foreach (var call in listeners.ToArray()) call(arg0); }
+        // As the editor's UnityEventTools.AddIntPersistentListener (or AddVoidPersistentListener for a method without argument).
+        public void AddPersistentListener(Object target, string method, int argument) => m_PersistentCalls.Add(new PersistentCall { target = target, method = method, argument = argument });
+        public void Invoke(T0 arg0)
+        {
+            foreach (var call in m_PersistentCalls.ToArray()) call.Invoke();
+            foreach (var call in listeners.ToArray()) call(arg0);
+        }
+    }
+
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string method;
+        public int argument;
+
+        internal void Invoke()
+        {
+            if (target == null) return;
+            var info = target.GetType().GetMethod(method);
+            info.Invoke(target, info.GetParameters().Length == 0 ? null : new object[] { argument });
+        }
     }
 }
 
