@@ -122,12 +122,18 @@ public class Player
 		Wait(0.1f);
 	}
 
-	/// <summary>Holds a key for a moment.</summary>
-	public void Key(KeyCode key)
+	/// <summary>Holds a key (or keys together, e.g. LeftShift and Tab) for a moment.</summary>
+	public void Key(params KeyCode[] keys)
 	{
-		Input.SetKey(key, true);
+		foreach (KeyCode key in keys)
+		{
+			Input.SetKey(key, true);
+		}
 		Wait(0.1f);
-		Input.SetKey(key, false);
+		foreach (KeyCode key in keys)
+		{
+			Input.SetKey(key, false);
+		}
 		Wait(0.1f);
 	}
 

@@ -11,7 +11,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-	const string Help = "commands: show | press N|name | type N text | key KeyCode | drag x,y x,y ... | wait seconds | quit";
+	const string Help = "commands: show | press N|name | type N text | key KeyCode... | drag x,y x,y ... | wait seconds | quit";
 
 	public static int Main(string[] args)
 	{
@@ -82,7 +82,7 @@ public static class Program
 					player.Type(space < 0 ? rest : rest.Substring(0, space), space < 0 ? string.Empty : rest.Substring(space + 1));
 					break;
 				case "key":
-					player.Key(Enum.Parse<KeyCode>(words[1], true));
+					player.Key(words.Skip(1).Select(w => Enum.Parse<KeyCode>(w, true)).ToArray());
 					break;
 				case "drag":
 					player.Drag(words.Skip(1).Select(Point).ToArray());
