@@ -354,7 +354,8 @@ public class CategoriesFlow : GameFlow
         int thisScoreTotal = Get(FlowController.SettingInt.TotalScore, 0, playerId);
         Set(FlowController.SettingInt.TotalScore, thisScoreTotal + score, playerId);
 
-        int thisScoreLatest = Get(FlowController.SettingInt.LastestScore, 0, playerId);
+        // The first category of a game starts this game's score afresh.
+        int thisScoreLatest = (nextTestStep > 1) ? Get(FlowController.SettingInt.LastestScore, 0, playerId) : 0;
         Set(FlowController.SettingInt.LastestScore, thisScoreLatest + score, playerId);
     }
 
