@@ -130,7 +130,7 @@ public class PlayerIconUi : PoolableUI
         if (_crownEnableHandles != null && _crownEnableHandles.Length > 0)
         {
             // Winner is stored as an int property; only the value 1 shows the crown.
-            var isWinner = FlowController.instance.GetProperty<int>(GameType.None, 
+            var isWinner = FlowController.instance.GetProperty<int>(game, 
                 FlowController.SettingInt.PlayerWinner, 0, id) == 1;
 
             for (int i = 0; i < _crownEnableHandles.Length; i++)
