@@ -115,9 +115,9 @@ public class CategoriesTests
 
 		screen = WaitFor(player, "== Results ==");
 		Assert.Contains("best score of 1 point!", screen);
-		int ann = FlowController.PlayerNameToHash("Ann");
-		Assert.Equal(1, FlowController.instance.GetProperty(GameType.Categories, FlowController.SettingInt.PlayerWinner, 0, ann));
-		Assert.Equal(1, FlowController.instance.GetProperty(GameType.Categories, FlowController.SettingInt.TotalScore, 0, ann));
+		// The winner and the scores are recorded: the menu's player list shows them.
+		player.Press("menu");
+		Assert.Contains("Ann | Total: 1 | Round: 1 | (winner)", player.Show());
 		Assert.Empty(player.TakeExceptions());
 	}
 
@@ -183,12 +183,16 @@ public class CategoriesTests
 		Player player = Start(true);
 		WaitFor(player, "== CategoryGame ==");
 
-		// Bob joined the game and wrote his answers under his own keys, then went offline.
+		// Bob and Cy joined the game and wrote their answers under their own keys, then went
+		// offline; their clients write their results steps below.
 		FlowController controller = FlowController.instance;
-		int bob = FlowController.PlayerNameToHash("Bob");
-		controller.QueueProperty(GameType.None, FlowController.SettingString.InGamePlayerName, "Ann", 0);
-		controller.QueueProperty(GameType.None, FlowController.SettingString.InGamePlayerName, "Bob", 1);
-		controller.QueueProperty(GameType.None, FlowController.SettingInt.InGamePlayerCount, 2);
+		int bob = FlowController.PlayerNameToHash("Bob"), cy = FlowController.PlayerNameToHash("Cy");
+		string[] names = { "Ann", "Bob", "Cy" };
+		for (int p = 0; p < names.Length; p++)
+		{
+			controller.QueueProperty(GameType.None, FlowController.SettingString.InGamePlayerName, names[p], p);
+		}
+		controller.QueueProperty(GameType.None, FlowController.SettingInt.InGamePlayerCount, names.Length);
 		for (int i = 0; i < CategoriesFlow.CategoriesPerRound; i++)
 		{
 			controller.QueueProperty(GameType.Categories, CategoriesFlow.CategoriesString.CategoryEntry, "bob says " + i, unchecked(bob * 1000 + i));
@@ -199,16 +203,20 @@ public class CategoriesTests
 		Assert.Contains("[1] rope", screen);
 		Assert.Contains("bob says 0", screen);
 		player.Press("Add 1 Point");
+		Assert.Contains("Waiting on 2 players (disabled)", player.Show());
+		controller.QueueProperty(GameType.Categories, CategoriesFlow.CategoriesInt.PlayerResultsStep, 1, cy);
+		player.Wait(0.2f);
 		Assert.Contains("Waiting for Bob (disabled)", player.Show());
 		player.Wait(1f);
 		player.Press("skip");
 
-		// Bob is back and submits the next one: the step advances when I submit.
+		// Both are back and submit the next one: the step advances when I submit.
 		screen = player.Show();
 		Assert.Contains("Category 2 of 12", screen);
 		Assert.Contains("bob says 1", screen);
 		Assert.DoesNotContain("Skip", screen);
 		controller.QueueProperty(GameType.Categories, CategoriesFlow.CategoriesInt.PlayerResultsStep, 2, bob);
+		controller.QueueProperty(GameType.Categories, CategoriesFlow.CategoriesInt.PlayerResultsStep, 2, cy);
 		player.Press("Add 0 Points");
 		Assert.Contains("Category 3 of 12", player.Show());
 		Assert.Empty(player.TakeExceptions());
