@@ -17,6 +17,7 @@ public class SketchSpectateUi : MonoBehaviour {
     List<PlayerIconUi> _cachedIconUis = new List<PlayerIconUi>();
 
     void Awake() {
+        _historyFormatString = _historyTextUi.text;
         _displayElement.OnEnableUpdated += OnEnableUpdated;
         _displayElement.OnIndexUpdated += OnIndexUpdated;
         _displayElement.OnSketchUpdated += OnSketchUpdated;
@@ -49,8 +50,7 @@ public class SketchSpectateUi : MonoBehaviour {
         PlayerIconUi playerUi = PoolManager.instance.GetPoolable(_iconPrefab);
         playerUi.cachedTransform.SetParent(parentHandle, false);
         _cachedIconUis.Add(playerUi);
-        // The icon is displayed with the Verboten game type even though this is the sketch view.
-        playerUi.Display(player, GameType.Verboten, true, string.Empty, string.Empty);
+        playerUi.Display(player, GameType.Sketch, true, string.Empty, string.Empty);
 
     }
 
@@ -75,8 +75,6 @@ public class SketchSpectateUi : MonoBehaviour {
             }
         }
         
-        // The format string starts empty and is never assigned here, so this sets empty text
-        // unless it is filled elsewhere.
         _historyTextUi.text = string.Format(_historyFormatString, "???", historyText);
     }
 
