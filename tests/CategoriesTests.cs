@@ -36,7 +36,7 @@ public class CategoriesTests
 		player.Press("2");
 		player.Type("1", "20");
 		player.Type("3", seed);
-		player.Press("play");
+		player.Press("next");
 		return player;
 	}
 
@@ -136,7 +136,7 @@ public class CategoriesTests
 		WaitFor(player, "best score of 1 point!");
 
 		player.Press("next");
-		player.Press("play");
+		player.Press("next");
 		WaitFor(player, "Category 1 of 12");
 		for (int i = 1; i <= 12; i++)
 		{

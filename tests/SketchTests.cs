@@ -34,12 +34,12 @@ public class SketchTests
 		return player;
 	}
 
-	/// <summary>Picks a team by its number (4 Drawer, 5 Guesser), presses play and waits out the
+	/// <summary>Picks a team by its number (3 Drawer, 4 Guesser), presses next and waits out the
 	/// countdown.</summary>
 	static string Play(Player player, string team)
 	{
 		player.Press(team);
-		player.Press("Play");
+		player.Press("next");
 		player.Wait(7f);
 		return player.Show();
 	}
@@ -90,7 +90,7 @@ public class SketchTests
 	public void DrawerPlaysARoundFromTheStartToTheResults()
 	{
 		Player player = ToTeams("20");
-		string screen = Play(player, "4");
+		string screen = Play(player, "3");
 		Assert.Contains("Draw the word", screen);
 		Assert.Contains("Word 1: " + Word(0), screen);
 		Assert.Contains("1 free", screen);
@@ -144,8 +144,8 @@ public class SketchTests
 		Write(FlowController.SettingInt.Team, (int)SketchFlow.Team.Drawer, bob);
 		Write(FlowController.SettingInt.TotalScore, 3, bob);
 		player.Wait(0.1f);
-		player.Press("5");
-		player.Press("Play");
+		player.Press("4");
+		player.Press("next");
 		Write(FlowController.SettingString.InGamePlayerName, "Bob", 1, GameType.None);
 		Write(FlowController.SettingInt.InGamePlayerCount, 2, game: GameType.None);
 		player.Wait(7f);
@@ -224,7 +224,7 @@ public class SketchTests
 	public void PadStampsBetweenSamplesErasesClearsAndSendsOnlyChanges()
 	{
 		Player player = ToTeams();
-		Play(player, "4");
+		Play(player, "3");
 		string key = Flow.SettingToKey(GameType.Sketch, SketchFlow.SketchString.DrawingData);
 		int sends = 0;
 		Flow.OnRoomUpdated += keys => sends += keys.Contains(key) ? 1 : 0;
@@ -275,7 +275,7 @@ public class SketchTests
 	public void DrawersScoreWinsLessPassesBeyondTheFreeSkip()
 	{
 		Player player = ToTeams();
-		player.Press("4");
+		player.Press("3");
 		int bob = FlowController.PlayerNameToHash("Bob");
 		Write(FlowController.SettingInt.Team, (int)SketchFlow.Team.Spectator, bob);
 		Write(FlowController.SettingString.InGamePlayerName, "Ann", 0, GameType.None);
