@@ -5,9 +5,10 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps the screen stack. Push and pop requests wait until Flush, which applies them in order,
-/// hides the screen that was on top and shows the new top; only the top screen of the stack is
-/// shown. The perma screen stays shown above the stack. Screens are found in the scene and known
-/// by their type.
+/// hides the screens that left the stack and shows the ones pushed onto it. Every screen on the
+/// stack stays shown, layered in stack order, so a covered screen keeps its state and runs on
+/// beneath the one above it (the menu over a game or a lobby step). The perma screen stays shown
+/// above the stack. Screens are found in the scene and known by their type.
 /// </summary>
 public class ScreenManager : MonoBehaviour
 {
@@ -165,8 +166,9 @@ public class ScreenManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Applies the waiting pushes and pops in the order they were asked for, hides the old top
-	/// screen and shows the new one (only when the top changed), then raises OnFlush.
+	/// Applies the waiting pushes and pops in the order they were asked for, hides the screens that
+	/// left the stack and shows the pushed ones (a screen popped and pushed again is shown anew),
+	/// then raises OnFlush.
 	/// </summary>
 	public void Flush()
 	{
@@ -264,7 +266,9 @@ public class ScreenManager : MonoBehaviour
 
 	private void ApplyOperations()
 	{
-		ScreenUI oldTop = top;
+		List<ScreenUI> oldStack = new List<ScreenUI>(_stack);
+		List<ScreenUI> popped = new List<ScreenUI>();
+		List<ScreenUI> pushed = new List<ScreenUI>();
 
 		// Taken out first, so a request made while the screens change waits for the next flush.
 		List<Operation> operations = new List<Operation>(_operations);
@@ -281,6 +285,10 @@ public class ScreenManager : MonoBehaviour
 						// A screen lives once on the stack: pushing it again moves it to the top.
 						_stack.Remove(screen);
 						_stack.Add(screen);
+						if (!oldStack.Contains(screen) || popped.Contains(screen))
+						{
+							pushed.Add(screen);
+						}
 					}
 					else
 					{
@@ -289,6 +297,7 @@ public class ScreenManager : MonoBehaviour
 					break;
 
 				case OperationType.PopAll:
+					popped.AddRange(_stack);
 					_stack.Clear();
 					break;
 
@@ -300,13 +309,13 @@ public class ScreenManager : MonoBehaviour
 						{
 							index++;
 						}
+						popped.AddRange(_stack.GetRange(index, _stack.Count - index));
 						_stack.RemoveRange(index, _stack.Count - index);
 					}
 					break;
 			}
 		}
 
-		ScreenUI newTop = top;
 		for (int i = 0; i < _stack.Count; i++)
 		{
 			_stack[i].SetLayer(i);
@@ -316,15 +325,18 @@ public class ScreenManager : MonoBehaviour
 			_permaScreen.SetLayer(_stack.Count);
 		}
 
-		if (newTop != oldTop)
+		for (int i = oldStack.Count - 1; i >= 0; i--)
 		{
-			if (oldTop != null)
+			if (!_stack.Contains(oldStack[i]) || pushed.Contains(oldStack[i]))
 			{
-				oldTop.Show(false);
+				oldStack[i].Show(false);
 			}
-			if (newTop != null)
+		}
+		for (int i = 0; i < _stack.Count; i++)
+		{
+			if (pushed.Contains(_stack[i]))
 			{
-				newTop.Show(true);
+				_stack[i].Show(true);
 			}
 		}
 	}
