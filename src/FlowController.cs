@@ -499,14 +499,15 @@ public class FlowController : MonoBehaviour
     {
         bool retBool = true;
 
-        // While the live list is empty, every player counts as online.
+        // While the live list is empty, every player counts as online. A player missing from the
+        // in-game list (null from GetPlayer) is not.
         if (_livePlayers.Count > 0)
         {
             retBool = false;
 
             for (int loop = 0; loop < _livePlayers.Count; loop++)
             {
-                if (player.id == _livePlayers[loop].id)
+                if (player != null && player.id == _livePlayers[loop].id)
                 {
                     retBool = true;
                     break;
