@@ -78,6 +78,8 @@ public class CustomButtonUI : Poolable, IPointerEnterHandler, IPointerExitHandle
 		{
 			if (value != _useAlternateColor)
 			{
+				// The editor-set colours are captured before the first tint, so untinting restores them.
+				Cache();
 				_useAlternateColor = value;
 				RefreshColoring();
 			}

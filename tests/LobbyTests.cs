@@ -1,6 +1,7 @@
 using ExitGames.Client.Photon;
 using Photon.Pun;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>
@@ -80,9 +81,19 @@ public class LobbyTests
 		player.Press("next");
 		Assert.Contains("Your name, icon and colour", player.Show());
 
-		player.Type("1", "Ann");
 		player.Press("3");
 		player.Press("12");
+		// The pressed colour button goes back to the pool and may come back as an icon: untinted.
+		player.Press("back");
+		player.Press("offline");
+		foreach (IconListUi list in Object.FindObjectsOfType<IconListUi>())
+		{
+			foreach (OptionButtonUi button in list.GetComponentsInChildren<OptionButtonUi>())
+			{
+				Assert.Equal(list.name == "iconList", button.buttonUi.buttonSymbolUI.color.Equals(Color.white));
+			}
+		}
+		player.Type("1", "Ann");
 		player.Press("next");
 		player.Wait(0.3f);
 		Assert.Contains("== GameSelect ==", player.Show());
