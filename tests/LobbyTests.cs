@@ -99,6 +99,9 @@ public class LobbyTests
 		Assert.Contains("== GameSelect ==", player.Show());
 		Assert.Equal("Local", PhotonNetwork.CurrentRoom.Name);
 		Assert.True(FlowController.instance.IsDriver());
+		Perma(player, "Menu");
+		PlayerIconUi badge = Object.FindObjectOfType<PlayerIconUi>();
+		Assert.Contains(badge.GetComponentsInChildren<UnityEngine.UI.Image>(), i => i.sprite == FlowController.instance.iconData.icons[1]);
 
 		player = Start(clear: false);
 		player.Press("offline");
