@@ -17,14 +17,28 @@ public class SketchTests
 	static FlowController Flow => FlowController.instance;
 	static int Ann => FlowController.PlayerNameToHash("Ann");
 
-	/// <summary>Offline to the Sketch game's team select, with the given round time.</summary>
-	static Player ToTeams(string seconds = "120")
+	/// <summary>Offline (or in an online party) to the Sketch game's team select, with the given
+	/// round time.</summary>
+	static Player ToTeams(string seconds = "120", bool online = false)
 	{
 		TestSetup.ClearSaves();
 		Scene.Build();
 		Player player = new Player();
 		player.Wait(0.5f);
-		player.Press("offline");
+		if (online)
+		{
+			player.Press("online");
+			player.Press("1");
+			player.Press("next");
+			player.Wait(0.5f);
+			player.Press("next");
+			player.Type("1", "Fun");
+			player.Press("next");
+		}
+		else
+		{
+			player.Press("offline");
+		}
 		player.Type("1", "Ann");
 		player.Press("next");
 		player.Press("4");
@@ -84,6 +98,18 @@ public class SketchTests
 			}
 		}
 		return count;
+	}
+
+	[Fact]
+	public void OnlineTheTimeUpAdvancesTheStartIndexOnce()
+	{
+		// The room shows the end frames later online; one word moves the start index by 1 + 1.
+		Player player = ToTeams("5", online: true);
+		int index = Flow.GetProperty(GameType.Sketch, FlowController.LocalSettingInt.DefaultStartIndex, 0);
+		Play(player, "3");
+		player.Press("correct");
+		player.Wait(10f);
+		Assert.Equal(index + 2, Flow.GetProperty(GameType.Sketch, FlowController.LocalSettingInt.DefaultStartIndex, 0));
 	}
 
 	[Fact]

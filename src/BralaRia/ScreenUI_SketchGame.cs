@@ -25,6 +25,8 @@ namespace BralaRia
 
         private Coroutine _flagRoutine = null;
 
+        private bool _isTimeUp = false;
+
         protected override void ScreenAwake ()
         {
             base.ScreenAwake();
@@ -54,6 +56,7 @@ namespace BralaRia
             _flagEnableHandle.SetActive(false);
 
             _drawUi.OnOptionSelected(SketchDrawUi.Option.Draw);
+            _isTimeUp = false;
         }
 
         /// <summary>
@@ -89,8 +92,11 @@ namespace BralaRia
         /// </summary>
         protected override void OnUpdate(float deltaTime)
         {
-            if (!_timerUi.Refresh(GameType.Sketch))
+            // The round ends once: online the room shows the end only frames later, while the start
+            // index is a local setting that moves at once.
+            if (!_timerUi.Refresh(GameType.Sketch) && !_isTimeUp)
             {
+                _isTimeUp = true;
                 FlowController.instance.sketch.OnTimeExpired();
             }
         }
