@@ -15,24 +15,7 @@ public class CategoriesTests
 	/// a 20 second timer and the seed given (seed 5, round 1 draws the letter R).</summary>
 	static Player Start(bool online, string seed = "5")
 	{
-		TestSetup.ClearSaves();
-		Scene.Build();
-		Player player = new Player();
-		player.Wait(0.5f);
-		if (online)
-		{
-			player.Press("online");
-			player.Press("next");
-			player.Press("next");
-			player.Type("1", "Fun");
-			player.Press("next");
-		}
-		else
-		{
-			player.Press("offline");
-		}
-		player.Type("1", "Ann");
-		player.Press("next");
+		Player player = TestSetup.Party(online);
 		player.Press("2");
 		player.Type("1", "20");
 		player.Type("3", seed);

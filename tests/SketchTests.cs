@@ -21,26 +21,7 @@ public class SketchTests
 	/// round time.</summary>
 	static Player ToTeams(string seconds = "120", bool online = false)
 	{
-		TestSetup.ClearSaves();
-		Scene.Build();
-		Player player = new Player();
-		player.Wait(0.5f);
-		if (online)
-		{
-			player.Press("online");
-			player.Press("1");
-			player.Press("next");
-			player.Wait(0.5f);
-			player.Press("next");
-			player.Type("1", "Fun");
-			player.Press("next");
-		}
-		else
-		{
-			player.Press("offline");
-		}
-		player.Type("1", "Ann");
-		player.Press("next");
+		Player player = TestSetup.Party(online);
 		player.Press("4");
 		player.Type("1", seconds);
 		player.Press("next");

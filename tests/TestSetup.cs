@@ -33,4 +33,31 @@ static class TestSetup
 			Directory.Delete(path, true);
 		}
 	}
+
+	/// <summary>A new party on the game list: offline ("Local") or online (party "Fun").</summary>
+	public static Player Party(bool online = false)
+	{
+		ClearSaves();
+		Scene.Build();
+		Player player = new Player();
+		player.Wait(0.5f);
+		if (online)
+		{
+			player.Press("online");
+			player.Press("1");
+			player.Press("next");
+			player.Wait(0.5f);
+			player.Press("next");
+			player.Type("1", "Fun");
+			player.Press("next");
+		}
+		else
+		{
+			player.Press("offline");
+		}
+		player.Type("1", "Ann");
+		player.Press("next");
+		player.Wait(0.5f);
+		return player;
+	}
 }

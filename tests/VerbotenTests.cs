@@ -15,38 +15,11 @@ public class VerbotenTests
 {
 	static FlowController Flow => FlowController.instance;
 
-	/// <summary>A new party on the game list: offline ("Local") or online (party "Fun").</summary>
-	static Player Party(bool online = false)
-	{
-		TestSetup.ClearSaves();
-		Scene.Build();
-		Player player = new Player();
-		player.Wait(0.5f);
-		if (online)
-		{
-			player.Press("online");
-			player.Press("1");
-			player.Press("next");
-			player.Wait(0.5f);
-			player.Press("next");
-			player.Type("1", "Fun");
-			player.Press("next");
-		}
-		else
-		{
-			player.Press("offline");
-		}
-		player.Type("1", "Ann");
-		player.Press("next");
-		player.Wait(0.5f);
-		return player;
-	}
-
 	/// <summary>From the game list: Verboten's prep with the timer, card # and seed typed, play, the
 	/// team by its number on team select, play, and the countdown run out.</summary>
 	static Player Round(string team, int timer = 30, int card = 3, int seed = 42, bool online = false, VerbotenFlow.Team? bob = null)
 	{
-		Player player = Party(online);
+		Player player = TestSetup.Party(online);
 		player.Press("1");
 		player.Type("1", timer.ToString());
 		player.Type("2", card.ToString());
@@ -97,7 +70,7 @@ public class VerbotenTests
 	[Fact]
 	public void GameSelectListsTheGamesAndOpensThePrepOfThePressedOne()
 	{
-		Player player = Party();
+		Player player = TestSetup.Party();
 		string screen = player.Show();
 		Assert.Contains("Verboten | Get your team to say the word", screen);
 		Assert.Contains("Dice | Only playable online (disabled)", screen);
@@ -117,7 +90,7 @@ public class VerbotenTests
 	[Fact]
 	public void PrepKeepsItsValuesPerGameAndBackReturnsToTheGameList()
 	{
-		Player player = Party();
+		Player player = TestSetup.Party();
 		player.Press("1");
 		Assert.Contains("Timer (in seconds) | <1> 120", player.Show());
 		player.Type("1", "45");
@@ -144,7 +117,7 @@ public class VerbotenTests
 	[Fact]
 	public void PrepDisablesPlayBelowTheMinimumPlayerCount()
 	{
-		Player player = Party(online: true);
+		Player player = TestSetup.Party(online: true);
 		player.Press("3");
 		Assert.Contains("Dice Count | <1> 5", player.Show());
 		Assert.Contains("[1] 2 Player minimum (disabled)", player.Show());
@@ -158,7 +131,7 @@ public class VerbotenTests
 	public void AVerbotenRoundRunsFromPrepToResultsAndBackToPrep()
 	{
 		List<string[]> cards = Deal(2, 41);
-		Player player = Party();
+		Player player = TestSetup.Party();
 		player.Press("1");
 		player.Type("1", "20");
 		player.Type("2", "3");
@@ -226,7 +199,7 @@ public class VerbotenTests
 	[Fact]
 	public void AStoppedCardServiceShowsTheErrorDialog()
 	{
-		Player player = Party();
+		Player player = TestSetup.Party();
 		player.Press("1");
 		string url = Environment.GetEnvironmentVariable("CARD_SERVER_URL");
 		Environment.SetEnvironmentVariable("CARD_SERVER_URL", "http://127.0.0.1:1");
