@@ -128,7 +128,7 @@ public static class Scene
 		"ScreenUI_DiceGame._statTextUi.text=Round {0}: {1} {2} left",
 		"DiceResultsUi._forceSkipButtonUi>_forceSkipEnableHandle", "DiceResultsUi._forceSkipButtonUi.buttonSymbolUI.text=Continue for them",
 		"DiceWagerUi._previousPlayerIconUi>_previousEnableHandle", "DiceWagerUi._previousWagerUi>_previousEnableHandle",
-		"DiceWagerUi._accuseButtonUi>_previousEnableHandle",
+		"DiceWagerUi._accuseButtonUi>_previousEnableHandle", "PlayerIconUi._otherTextUis0>_otherEnableHandle", "PlayerIconUi._otherTextUis1>_otherEnableHandle",
 		"DiceWagerUi._dieUi._useDice=true", "UpDownUi._upButtonUi.buttonSymbolUI.text=+", "UpDownUi._downButtonUi.buttonSymbolUI.text=-",
 		"CardUi._wordTextUi>_frontEnableHandle", "CardUi._clueTextUis>_frontEnableHandle", "CardUi._clueTextUis#5",
 		"MainCardUi._cardCountTextUi.text=Card {0}", "CurveInterper.curveAscend.duration=0.25", "CurveInterper.curveDescend.duration=0.25",

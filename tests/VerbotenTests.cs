@@ -193,6 +193,17 @@ public class VerbotenTests
 		Assert.Contains("== PrepMenu ==", screen);
 		// Start index 2, five moves: the next round starts at 2 + 5 + 1 (shown one up).
 		Assert.Contains("Card # | <2> 9", screen);
+		// With no game picked the badge shows the name alone; a picked game shows its scores again.
+		player.Press("back");
+		player.Press("Menu");
+		screen = player.Show();
+		Assert.Contains("Ann\n", screen);
+		Assert.DoesNotContain("Total:", screen);
+		player.Press("Exit");
+		player.Press("1");
+		// The prep has a "menu" button of its own: [5] is the overlay's.
+		player.Press("5");
+		Assert.Contains("Ann | Total: 2 | Round: 2 | (winner)", player.Show());
 		Assert.Empty(player.TakeExceptions());
 	}
 
