@@ -969,6 +969,13 @@ public class FlowController : MonoBehaviour
     {
         switch (loginStep)
         {
+            case PhotonManager.Login.Disconnected:
+                {
+                    // A party that was left takes its in-game list along.
+                    _inGamePlayers.Clear();
+                }
+                break;
+
             case PhotonManager.Login.InLobby:
             case PhotonManager.Login.InRoomBegin:
                 {

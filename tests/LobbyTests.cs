@@ -140,6 +140,34 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void APartyLeftDuringAGameLeavesItsPlayersBehind()
+	{
+		Player player = TestSetup.Party();
+		player.Press("1");
+		player.Press("next");
+		player.Wait(0.5f);
+		player.Press("3");
+		player.Press("next");
+		Perma(player, "Menu");
+		player.Press("leave");
+		player.Wait(0.2f);
+		player.Press("online");
+		player.Press("next");
+		player.Wait(0.2f);
+		player.Press("next");
+		player.Type("1", "Zoo");
+		player.Press("next");
+		player.Type("1", "Cy");
+		player.Press("next");
+		player.Wait(0.3f);
+		Assert.Contains("== GameSelect ==", player.Show());
+		Assert.True(FlowController.instance.IsDriver());
+		Perma(player, "Menu");
+		Assert.DoesNotContain("Ann", player.Show());
+		Assert.Empty(player.TakeExceptions());
+	}
+
+	[Fact]
 	public void BackGoesWhereTheLobbySaysAndDisconnectsInTheLobby()
 	{
 		Player player = Start();
