@@ -182,6 +182,19 @@ public class DiceFlow : GameFlow
         {
             int index = Get<int>(DiceInt.StartPlayerIndex);
 
+            // The start index is a position among all players, as Prep and Results store it: the
+            // cycle opens with the first player from there, wrapping, who still has dice.
+            var players = FlowController.instance.GetPlayers();
+            for (int loop = 0; index >= 0 && loop < players.Count; loop++, index++)
+            {
+                int remainingIndex = _remainingPlayerIds.IndexOf(players[index % players.Count].id);
+                if (remainingIndex >= 0)
+                {
+                    index = remainingIndex;
+                    break;
+                }
+            }
+
             // Wraps the step around the players who still have dice; throws on division by zero if
             // none remain.
             index = (step + index) % _remainingPlayerCount;

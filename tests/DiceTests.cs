@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Photon.Pun;
 using Xunit;
 using static DiceFlow;
@@ -50,12 +51,17 @@ public class DiceTests
 	}
 
 	/// <summary>The keys the driver's DiceFlow.Prep and FlowController.StartGame write.</summary>
-	static void Start(Player player, string first, string second, int startIndex, int dice)
+	static void Start(Player player, int startIndex, int dice, params string[] names)
 	{
-		Write(player, N(SettingInt.Flow, (int)Flow.Game), N(SettingInt.Game, (int)GameType.Dice), N(SettingInt.InGamePlayerCount, 2),
-			N(SettingString.InGamePlayerName, first, 0), N(SettingString.InGamePlayerName, second, 1),
-			D(DiceInt.StartPlayerIndex, startIndex), D(DiceInt.DieAmount, dice), D(DiceInt.DieAmount, dice, Ann), D(DiceInt.DieAmount, dice, Bob),
-			D(GameFlow.GameInt.Round, 0), D(GameFlow.GameInt.Step, 0), D(GameFlow.GameInt.Started, 1));
+		var keys = new List<(GameType, Enum, object, int)> { N(SettingInt.Flow, (int)Flow.Game), N(SettingInt.Game, (int)GameType.Dice),
+			N(SettingInt.InGamePlayerCount, names.Length), D(DiceInt.StartPlayerIndex, startIndex), D(DiceInt.DieAmount, dice),
+			D(GameFlow.GameInt.Round, 0), D(GameFlow.GameInt.Step, 0), D(GameFlow.GameInt.Started, 1) };
+		for (int i = 0; i < names.Length; i++)
+		{
+			keys.Add(N(SettingString.InGamePlayerName, names[i], i));
+			keys.Add(D(DiceInt.DieAmount, dice, PlayerNameToHash(names[i])));
+		}
+		Write(player, keys.ToArray());
 	}
 
 	/// <summary>Bob's DiceFlow.OnPlayerRoll: his dice, his roll flag, the next step.</summary>
@@ -92,7 +98,7 @@ public class DiceTests
 		player.Press("leader");
 		Write(player, N(SettingString.DriverName, "Bob"), N(SettingInt.Flow, (int)Flow.GameSelect), N(SettingInt.Game, (int)GameType.None));
 		Assert.Contains("== Waiting ==", player.Show());
-		Start(player, "Bob", "Ann", 0, 2);
+		Start(player, 0, 2, "Bob", "Ann");
 
 		// Ann's dice show to her (seed 0 gives 5, 5), Bob's are hidden.
 		Roll(player, 0);
@@ -149,12 +155,37 @@ public class DiceTests
 	}
 
 	[Fact]
+	public void AfterAKnockOutTheNextCycleOpensWithThePlayerAfterTheOpenerWhoHasDice()
+	{
+		// Ann leads; Bob and Cat are gone. One die each, and Cat, the last, opens.
+		Player player = Party();
+		Start(player, 2, 1, "Ann", "Bob", "Cat");
+		Roll(player, 0);
+		Roll(player, 0, "Force Roll");
+		Roll(player, 0, "Force Roll");
+		// Cat's forced opening, one 2, is a bluff among three 5s: she is out.
+		player.Press("Force Wager");
+		player.Press("accuse");
+		player.Wait(1.5f);
+		player.Press("Continue for them");
+
+		// The player after Cat is Ann, who has dice: she opens.
+		Roll(player, 0);
+		Roll(player, 0, "Force Roll");
+		string screen = player.Show();
+		Assert.Contains("Cat | Total: 0 | Round: 0 | Out of dice", screen);
+		Assert.Contains("Your Opening Wager", screen);
+		Assert.DoesNotContain("Force Wager", screen);
+		Assert.Empty(player.TakeExceptions());
+	}
+
+	[Fact]
 	public void TheDriverForcesRollWagerAndLossForAnOfflinePlayer()
 	{
 		// Ann leads; Bob was in the party at the start and is gone. Bob is second, and the start
 		// index 1 gives him the first wager.
 		Player player = Party();
-		Start(player, "Ann", "Bob", 1, 2);
+		Start(player, 1, 2, "Ann", "Bob");
 		Assert.Contains("[1] Force Roll", player.Show());
 		Roll(player, 0);
 		Roll(player, 0, "Force Roll");
