@@ -36,8 +36,7 @@ public static class UtilsMath
 	/// <summary>
 	/// Reads the curve at time t. A missing or empty curve is the straight line, so t comes back
 	/// as it went in. Before the first key and after the last the end values hold; between two keys
-	/// the value follows the cubic Hermite spline given by their tangents, and an infinite tangent
-	/// holds the earlier key's value up to the next key (a stepped curve).
+	/// the value follows the cubic Hermite spline given by their tangents.
 	/// </summary>
 	public static float EvaluateCurve(float t, AnimationCurve curve)
 	{
@@ -92,8 +91,7 @@ public static class UtilsMath
 	{
 		float retValue = from.value;
 		float duration = to.time - from.time;
-		bool isStepped = float.IsInfinity(from.outTangent) || float.IsInfinity(to.inTangent);
-		if (duration > 0f && !isStepped)
+		if (duration > 0f)
 		{
 			float s = (t - from.time) / duration;
 			float s2 = s * s;
