@@ -290,10 +290,6 @@ public class ScreenManager : MonoBehaviour
 							pushed.Add(screen);
 						}
 					}
-					else
-					{
-						Debug.LogError("ScreenManager: no screen of type " + operation.screenType.Name + " in the scene.");
-					}
 					break;
 
 				case OperationType.PopAll:
