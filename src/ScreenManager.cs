@@ -98,11 +98,6 @@ public class ScreenManager : MonoBehaviour
 	#endregion
 
 	#region Functions (Unity)
-	void Awake()
-	{
-		FindScreens();
-	}
-
 	/// <summary>
 	/// Start runs after every Awake, so every screen has woken and registered the starting and
 	/// perma screens by now.
@@ -236,17 +231,10 @@ public class ScreenManager : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// Looks in the scene again when the type is not known yet.
-	/// </summary>
 	private ScreenUI FindScreen(Type screenType)
 	{
 		ScreenUI retValue = null;
-		if (!_screens.TryGetValue(screenType, out retValue) || retValue == null)
-		{
-			FindScreens();
-			_screens.TryGetValue(screenType, out retValue);
-		}
+		_screens.TryGetValue(screenType, out retValue);
 		return (retValue);
 	}
 
