@@ -61,7 +61,6 @@ public class ScreenManager : MonoBehaviour
 
 	private ScreenUI _startingScreen = null;
 	private ScreenUI _permaScreen = null;
-	private Coroutine _transitionRoutine = null;
 	#endregion
 
 	#region Properties (Public)
@@ -174,19 +173,12 @@ public class ScreenManager : MonoBehaviour
 	/// <summary>
 	/// Flushes behind the transition screen T: T fades in above every screen, the waiting
 	/// operations are applied and OnFlush is raised while it covers them, then it fades out and
-	/// hides. A call while a transition runs flushes at once.
+	/// hides.
 	/// </summary>
 	public void Flush<T>() where T : TransitionUI_Fade
 	{
 		T transition = GetScreen<T>();
-		if (transition == null || _transitionRoutine != null || !gameObject.activeInHierarchy)
-		{
-			Flush();
-		}
-		else
-		{
-			_transitionRoutine = StartCoroutine(ExecuteTransitionFlush(transition));
-		}
+		StartCoroutine(ExecuteTransitionFlush(transition));
 	}
 
 	/// <summary>
@@ -335,7 +327,6 @@ public class ScreenManager : MonoBehaviour
 
 		yield return StartCoroutine(transition.ExecuteFade(false));
 		transition.Show(false);
-		_transitionRoutine = null;
 	}
 	#endregion
 }
