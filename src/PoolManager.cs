@@ -50,20 +50,12 @@ public class PoolManager : MonoBehaviour
 		bool isNew = false;
 
 		List<Poolable> pooled = null;
-		if (_prefabToPooled.TryGetValue(prefab, out pooled))
+		if (_prefabToPooled.TryGetValue(prefab, out pooled) && pooled.Count > 0)
 		{
-			// Destroyed clones are dropped rather than handed out.
-			while (retValue == null && pooled.Count > 0)
-			{
-				int last = pooled.Count - 1;
-				Poolable candidate = pooled[last];
-				pooled.RemoveAt(last);
-				_pooled.Remove(candidate);
-				if (candidate != null)
-				{
-					retValue = candidate as T;
-				}
-			}
+			int last = pooled.Count - 1;
+			retValue = pooled[last] as T;
+			pooled.RemoveAt(last);
+			_pooled.Remove(retValue);
 		}
 
 		if (retValue == null)
