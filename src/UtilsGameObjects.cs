@@ -25,36 +25,28 @@ public static class UtilsGameObjects
 	/// </summary>
 	public static void Pool(Poolable poolable)
 	{
-		if (poolable != null)
+		PoolManager manager = PoolManager.instance;
+		if (manager == null || manager.TakeBack(poolable))
 		{
-			PoolManager manager = PoolManager.instance;
-			if (manager == null || manager.TakeBack(poolable))
+			PoolableUI poolableUI = poolable as PoolableUI;
+			if (poolableUI != null)
 			{
-				PoolableUI poolableUI = poolable as PoolableUI;
-				if (poolableUI != null)
-				{
-					poolableUI.OnPooled();
-				}
-				poolable.gameObject.SetActive(false);
+				poolableUI.OnPooled();
 			}
+			poolable.gameObject.SetActive(false);
 		}
 	}
 
 	/// <summary>
 	/// Reuses the first inactive object in the cache, or clones the prefab and adds the clone to
-	/// the cache; either way the object comes back active under the parent. A null cache is created.
+	/// the cache; either way the object comes back active under the parent.
 	/// </summary>
 	public static T GetPoolableObject<T>(ref List<T> cache, T prefab, Transform parent) where T : Poolable
 	{
-		if (cache == null)
-		{
-			cache = new List<T>();
-		}
-
 		T retValue = null;
 		for (int i = 0; i < cache.Count; i++)
 		{
-			if (cache[i] != null && !cache[i].gameObject.activeSelf)
+			if (!cache[i].gameObject.activeSelf)
 			{
 				retValue = cache[i];
 				break;
