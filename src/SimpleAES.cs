@@ -41,18 +41,12 @@ public class SimpleAES
 	}
 
 	/// <summary>
-	/// Throws on text that is not base64 or not encrypted with this key (CryptographicException or
-	/// FormatException).
+	/// Throws on text that is not base64 or not encrypted with this key.
 	/// </summary>
 	public string DecryptString(string encrypted)
 	{
 		string retValue = null;
 		byte[] data = Convert.FromBase64String(encrypted);
-		if (data.Length < IV_LENGTH)
-		{
-			throw new CryptographicException("Encrypted text is shorter than its IV.");
-		}
-
 		using (Aes aes = CreateAes())
 		{
 			byte[] iv = new byte[IV_LENGTH];
