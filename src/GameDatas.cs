@@ -19,7 +19,7 @@ namespace GameDatas
             GameData retValue = null;
             for (int i = 0; i < datas.Count; i++)
             {
-                if (datas[i] != null && datas[i].game == game)
+                if (datas[i].game == game)
                 {
                     retValue = datas[i];
                     break;
