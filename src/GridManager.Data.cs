@@ -11,10 +11,7 @@ public abstract partial class GridManager
     {
         for (int i = 0; i < grids.Length; ++i)
         {
-            if (grids[i] != null)
-            {
-                grids[i].FirstLoad();
-            }
+            grids[i].FirstLoad();
         }
     }
 }
