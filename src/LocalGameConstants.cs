@@ -46,11 +46,11 @@ public static class LocalGameConstants
 		get
 		{
 			string retValue = System.Environment.GetEnvironmentVariable(ServerUrlVariable);
-			if (string.IsNullOrWhiteSpace(retValue))
+			if (retValue == null)
 			{
 				retValue = ServerUrlDefault;
 			}
-			return (retValue.Trim().TrimEnd('/'));
+			return (retValue);
 		}
 	}
 	#endregion
