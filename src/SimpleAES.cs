@@ -62,7 +62,7 @@ public class SimpleAES
 	}
 	#endregion
 
-	#region Functions (Private)
+	#region Internal
 	private static Aes CreateAes()
 	{
 		Aes retValue = Aes.Create();

@@ -36,7 +36,7 @@ public class TransitionUI_Fade : ScreenUI
 	}
 	#endregion
 
-	#region Functions (Private)
+	#region Internal
 	private void SetAlpha(float alpha)
 	{
 		if (_fadeGroup != null)

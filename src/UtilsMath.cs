@@ -86,7 +86,7 @@ public static class UtilsMath
 	}
 	#endregion
 
-	#region Functions (Private)
+	#region Internal
 	private static float EvaluateSegment(float t, Keyframe from, Keyframe to)
 	{
 		float retValue = from.value;
