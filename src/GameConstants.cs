@@ -3,15 +3,12 @@
 /// </summary>
 public static class GameConstants
 {
-	#region Constants
 	/// <summary>
 	/// Marks "no pointer". Pointer ids are small numbers (the mouse uses negative ones, touches
 	/// count up from zero), so the lowest int is never one of them.
 	/// </summary>
 	public const int INVALID_TOUCH_ID = int.MinValue;
-	#endregion
 
-	#region Enums
 	/// <summary>
 	/// The clocks that UtilsTime can adjust a frame's delta time for.
 	/// </summary>
@@ -19,5 +16,4 @@ public static class GameConstants
 	{
 		Global
 	}
-	#endregion
 }

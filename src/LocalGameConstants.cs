@@ -6,7 +6,6 @@ using System.Text;
 /// </summary>
 public static class LocalGameConstants
 {
-	#region Constants
 	private const string ServerUrlVariable = "CARD_SERVER_URL";
 	private const string ServerUrlDefault = "http://127.0.0.1:5123";
 
@@ -35,7 +34,6 @@ public static class LocalGameConstants
 	/// Splits a card's clues; sketches use it between their numbers too.
 	/// </summary>
 	public const char DelimiterClue = ',';
-	#endregion
 
 	#region Properties (Private)
 	/// <summary>

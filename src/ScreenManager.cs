@@ -12,11 +12,8 @@ using UnityEngine;
 /// </summary>
 public class ScreenManager : MonoBehaviour
 {
-	#region Delegates
 	public delegate void ScreenManagerHandler();
-	#endregion
 
-	#region Events
 	/// <summary>
 	/// Raised once from Start, after every screen woke and the starting screen is shown.
 	/// </summary>
@@ -26,9 +23,7 @@ public class ScreenManager : MonoBehaviour
 	/// Raised after each flush, once the new top screen is shown.
 	/// </summary>
 	public event ScreenManagerHandler OnFlush = delegate { };
-	#endregion
 
-	#region Types (Private)
 	private enum OperationType
 	{
 		Push,
@@ -42,7 +37,6 @@ public class ScreenManager : MonoBehaviour
 		public Type screenType;
 		public bool isInclusive;
 	}
-	#endregion
 
 	#region Variables (Private)
 	/// <summary>
@@ -213,7 +207,7 @@ public class ScreenManager : MonoBehaviour
 	}
 	#endregion
 
-	#region Functions (Private)
+	#region Internal
 	private void FindScreens()
 	{
 		ScreenUI[] screens = FindObjectsOfType<ScreenUI>();

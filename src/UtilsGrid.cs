@@ -6,9 +6,7 @@ using UnityEngine;
 /// </summary>
 public static class UtilsGrid
 {
-	#region Constants
 	private const float CELL_SIZE = 1f;
-	#endregion
 
 	#region Functions (Public)
 	/// <summary>
