@@ -196,14 +196,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         static readonly bool[] mouse = new bool[3];
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-        static readonly Dictionary<string, KeyCode> names = new Dictionary<string, KeyCode>
-        {
-            ["backspace"] = KeyCode.Backspace, ["tab"] = KeyCode.Tab, ["return"] = KeyCode.Return, ["enter"] = KeyCode.Return,
-            ["escape"] = KeyCode.Escape, ["space"] = KeyCode.Space, ["delete"] = KeyCode.Delete,
-            ["up"] = KeyCode.UpArrow, ["down"] = KeyCode.DownArrow, ["right"] = KeyCode.RightArrow, ["left"] = KeyCode.LeftArrow,
-            ["left shift"] = KeyCode.LeftShift, ["right shift"] = KeyCode.RightShift, ["left ctrl"] = KeyCode.LeftControl,
-            ["right ctrl"] = KeyCode.RightControl, ["left alt"] = KeyCode.LeftAlt, ["right alt"] = KeyCode.RightAlt,
-        };
 
         public static Vector3 mousePosition { get; set; }
 
@@ -223,21 +215,10 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => button >= 0 && button < mouse.Length && mouse[button];
         public static bool anyKey => held.Count > 0 || mouse.Any(b => b);
 
-        public static float GetAxisRaw(string axis) => axes.TryGetValue(axis, out float value) ? value : axis switch
-        {
-            "Horizontal" => Axis(KeyCode.RightArrow, KeyCode.D, KeyCode.LeftArrow, KeyCode.A),
-            "Vertical" => Axis(KeyCode.UpArrow, KeyCode.W, KeyCode.DownArrow, KeyCode.S),
-            _ => 0f,
-        };
-        static float Axis(KeyCode plus, KeyCode plus2, KeyCode minus, KeyCode minus2) =>
-            (GetKey(plus) || GetKey(plus2) ? 1f : 0f) - (GetKey(minus) || GetKey(minus2) ? 1f : 0f);
+        public static float GetAxisRaw(string axis) => axes.TryGetValue(axis, out float value) ? value : 0f;
 
         static KeyCode KeyFromName(string name)
         {
-            name = name.ToLowerInvariant();
-            if (names.TryGetValue(name, out var key)) return key;
-            if (name.Length == 1 && name[0] >= 'a' && name[0] <= 'z') return KeyCode.A + (name[0] - 'a');
-            if (name.Length == 1 && name[0] >= '0' && name[0] <= '9') return KeyCode.Alpha0 + (name[0] - '0');
             if (name.StartsWith("joystick button ") && int.TryParse(name.Substring(16), out int button) && button >= 0 && button <= 9)
                 return KeyCode.JoystickButton0 + button;
             throw new ArgumentException($"Input Key named: {name} is unknown");
@@ -257,7 +238,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
-        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
