@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
@@ -16,8 +15,6 @@ namespace UnityEngine.Events
         // Listeners set in the scene or a prefab: serialized, so a clone calls its own copy of the target.
         [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         // As the editor's UnityEventTools.AddIntPersistentListener (or AddVoidPersistentListener for a method without argument).
         public void AddPersistentListener(Object target, string method, int argument) => m_PersistentCalls.Add(new PersistentCall { target = target, method = method, argument = argument });
         public void Invoke(T0 arg0)
@@ -124,14 +121,12 @@ namespace UnityEngine.UI
     {
         public Vector3 position;
         public Color32 color;
-        public Vector2 uv0;
     }
 
     // Keeps the vertices as one triangle stream.
     public class VertexHelper
     {
         readonly List<UIVertex> vertices = new List<UIVertex>();
-        public int currentVertCount => vertices.Count;
         public void Clear() => vertices.Clear();
         public void GetUIVertexStream(List<UIVertex> stream) { stream.Clear(); stream.AddRange(vertices); }
         public void AddUIVertexTriangleStream(List<UIVertex> verts) => vertices.AddRange(verts);
@@ -142,16 +137,13 @@ namespace UnityEngine.UI
         public abstract void ModifyMesh(VertexHelper vh);
     }
 
-    public class Shadow : BaseMeshEffect
+    public abstract class Shadow : BaseMeshEffect
     {
         [SerializeField] Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
         [SerializeField] Vector2 m_EffectDistance = new Vector2(1f, -1f);
-        [SerializeField] bool m_UseGraphicAlpha = true;
 
-        protected Shadow() { }
         public Color effectColor { get => m_EffectColor; set => m_EffectColor = value; }
         public Vector2 effectDistance { get => m_EffectDistance; set => m_EffectDistance = value; }
-        public bool useGraphicAlpha { get => m_UseGraphicAlpha; set => m_UseGraphicAlpha = value; }
 
         // Appends a copy of verts[start..end) at the original places, and moves the originals by (x, y)
         // in the shadow colour, so the shadow sits behind the copies that come after it.
@@ -163,20 +155,10 @@ namespace UnityEngine.UI
                 verts.Add(vertex);
                 vertex.position = vertex.position + new Vector3(x, y, 0f);
                 Color32 shade = color;
-                if (m_UseGraphicAlpha) shade.a = (byte)(shade.a * verts[i].color.a / 255);
+                shade.a = (byte)(shade.a * verts[i].color.a / 255);
                 vertex.color = shade;
                 verts[i] = vertex;
             }
-        }
-
-        public override void ModifyMesh(VertexHelper vh)
-        {
-            if (!IsActive()) return;
-            var verts = new List<UIVertex>();
-            vh.GetUIVertexStream(verts);
-            ApplyShadowZeroAlloc(verts, effectColor, 0, verts.Count, effectDistance.x, effectDistance.y);
-            vh.Clear();
-            vh.AddUIVertexTriangleStream(verts);
         }
     }
 }
