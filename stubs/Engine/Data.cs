@@ -70,12 +70,11 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
             using var stream = new MemoryStream();
-            using (var writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = prettyPrint }))
+            using (var writer = new Utf8JsonWriter(stream))
                 WriteObject(writer, obj, 0);
             return Encoding.UTF8.GetString(stream.ToArray());
         }
@@ -157,7 +156,7 @@ namespace UnityEngine
             var el = node.GetValue<JsonElement>();
             if (t == typeof(string)) return el.ValueKind == JsonValueKind.String ? el.GetString() : el.GetRawText();
             if (t == typeof(bool)) return el.GetBoolean();
-            if (t.IsEnum) return el.ValueKind == JsonValueKind.String ? Enum.Parse(t, el.GetString()) : Enum.ToObject(t, el.GetInt64());
+            if (t.IsEnum) return Enum.ToObject(t, el.GetInt64());
             if (t == typeof(float) || t == typeof(double)) return Convert.ChangeType(el.GetDouble(), t);
             if (t.IsPrimitive) return Convert.ChangeType(el.GetDecimal(), t);
             return existing;
@@ -188,7 +187,6 @@ namespace UnityEngine
         sealed class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -198,28 +196,20 @@ namespace UnityEngine
 
         static Store Load()
         {
-            try { if (File.Exists(FilePath)) return JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) ?? new Store(); }
-            catch (Exception e) { Debug.LogWarning("PlayerPrefs unreadable, starting empty: " + e.Message); }
+            if (File.Exists(FilePath)) return JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) ?? new Store();
             return new Store();
         }
 
         internal static void Reload() => store = null;
 
-        public static void Save()
-        {
-            string path = FilePath, temp = path + ".tmp";
-            File.WriteAllText(temp, JsonSerializer.Serialize(S));
-            File.Move(temp, path, true);
-        }
+        public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(S));
 
-        public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
+        public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.strings.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Remove(key); S.floats[key] = value; Save(); }
         public static void SetString(string key, string value) { Remove(key); S.strings[key] = value; Save(); }
-        static void Remove(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
+        static void Remove(string key) { S.ints.Remove(key); S.strings.Remove(key); }
     }
 
     public class Animator : Behaviour
