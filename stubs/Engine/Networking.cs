@@ -20,17 +20,13 @@ namespace UnityEngine.Networking
         public string text { get; internal set; } = "";
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly string url;
         readonly WWWForm form;
-        UnityWebRequestAsyncOperation operation;
         static int _pending;
 
         // Requests sent and not answered yet (engine-internal: a fast-stepping host waits on them).
@@ -43,28 +39,24 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
-        public long responseCode { get; private set; }
-        public bool isDone => operation != null && operation.isDone;
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 
         // Starts the POST; the operation's isDone turns true once the answer (or the failure) is in.
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            if (operation != null) throw new InvalidOperationException("The request was already sent.");
-            operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            var operation = new UnityWebRequestAsyncOperation();
             System.Threading.Interlocked.Increment(ref _pending);
             Task.Run(async () =>
             {
                 try
                 {
-                    using var content = new FormUrlEncodedContent(form?.fields ?? new List<KeyValuePair<string, string>>());
+                    using var content = new FormUrlEncodedContent(form.fields);
                     using var response = await client.PostAsync(url, content);
                     downloadHandler.text = await response.Content.ReadAsStringAsync();
-                    responseCode = (long)response.StatusCode;
-                    if (responseCode >= 400)
+                    if ((int)response.StatusCode >= 400)
                     {
                         isHttpError = true;
-                        error = $"HTTP/1.1 {responseCode} {response.ReasonPhrase}";
+                        error = $"HTTP/1.1 {(int)response.StatusCode} {response.ReasonPhrase}";
                     }
                 }
                 catch (Exception e)
