@@ -33,12 +33,7 @@ namespace UnityEngine
         public override int width => w;
         public override int height => h;
         public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)];
-        public Color32[] GetPixels32() => (Color32[])pixels.Clone();
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length != pixels.Length) throw new ArgumentException("Array size must be width * height.");
-            colors.CopyTo(pixels, 0);
-        }
+        public void SetPixels32(Color32[] colors) => colors.CopyTo(pixels, 0);
         public void Apply() { }
     }
 
@@ -131,7 +126,6 @@ namespace UnityEngine
         [SerializeField] Keyframe[] m_Keys;
         public AnimationCurve() { m_Keys = new Keyframe[0]; }
         public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; }
-        public Keyframe[] keys { get => (Keyframe[])(m_Keys ?? new Keyframe[0]).Clone(); set => m_Keys = value; }
-        public int length => m_Keys?.Length ?? 0;
+        public Keyframe[] keys => (Keyframe[])(m_Keys ?? new Keyframe[0]).Clone();
     }
 }
