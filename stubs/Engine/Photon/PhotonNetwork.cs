@@ -90,12 +90,7 @@ namespace Photon.Pun
 		public static bool LeaveLobby()
 		{
 			if (_offline || !_online) return false;
-			Later(() =>
-			{
-				if (!InLobby) return;
-				InLobby = false;
-				Raise(t => t.OnLeftLobby());
-			});
+			Later(() => InLobby = false);
 			return true;
 		}
 
