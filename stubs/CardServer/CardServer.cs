@@ -109,24 +109,13 @@ public class CardServer : IDisposable
         return f.TryGetValue(key, out string s) && int.TryParse(s.Trim(), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out v);
     }
 
-    /// <summary>Form fields from an x-www-form-urlencoded or multipart/form-data body.</summary>
+    /// <summary>Form fields from an x-www-form-urlencoded body.</summary>
     static Dictionary<string, string> ReadForm(HttpListenerRequest req)
     {
         var f = new Dictionary<string, string>();
         if (!req.HasEntityBody) return f;
         string text;
         using (var r = new StreamReader(req.InputStream, Encoding.UTF8)) text = r.ReadToEnd();
-        string type = req.ContentType ?? "";
-        Match b = Regex.Match(type, "boundary=\"?([^\";]+)\"?");
-        if (type.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase) && b.Success)
-        {
-            foreach (string part in text.Split("--" + b.Groups[1].Value))
-            {
-                Match m = Regex.Match(part, "name=\"([^\"]*)\"[^\\r\\n]*\\r?\\n(?:[^\\r\\n]+\\r?\\n)*\\r?\\n(.*?)\\r?\\n?$", RegexOptions.Singleline);
-                if (m.Success) f[m.Groups[1].Value] = m.Groups[2].Value;
-            }
-            return f;
-        }
         foreach (string pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
         {
             int eq = pair.IndexOf('=');
