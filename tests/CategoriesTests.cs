@@ -132,13 +132,7 @@ public class CategoriesTests
 	[Fact]
 	public void TheSeedAndRoundPickTheLetterAndTheCategories()
 	{
-		TestSetup.ClearSaves();
-		Scene.Build();
-		Player player = new Player();
-		player.Wait(0.5f);
-		player.Press("offline");
-		player.Type("1", "Ann");
-		player.Press("next");
+		Player player = TestSetup.Party();
 		player.Press("2");
 		CategoriesFlow flow = FlowController.instance.categories;
 		Assert.Equal("abcdefghijklmnoprstw", flow.allLetterString);

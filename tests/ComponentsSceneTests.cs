@@ -16,15 +16,8 @@ public class ComponentsSceneTests
 	[Fact]
 	public void TheLightTakesTheSelectedGamesColour()
 	{
-		TestSetup.ClearSaves();
-		Scene.Build();
-		var player = new Player();
-		player.Wait(0.5f);
+		Player player = TestSetup.Party();
 		Light light = Object.FindObjectOfType<WorldManager>().GetComponentsInChildren<Light>()[0];
-		player.Press("offline");
-		player.Type("1", "Ann");
-		player.Press("next");
-		player.Wait(0.5f);
 		Assert.Equal(Color.white, light.color);
 		player.Press("2");
 		player.Wait(1f);

@@ -30,26 +30,6 @@ public class DiceTests
 		player.Wait(0.2f);
 	}
 
-	/// <summary>Ann creates the online party "Den" and leads it: the game list shows.</summary>
-	static Player Party()
-	{
-		TestSetup.ClearSaves();
-		Scene.Build();
-		Player player = new Player();
-		player.Wait(0.5f);
-		player.Press("online");
-		player.Press("1");
-		player.Press("next");
-		player.Wait(0.5f);
-		player.Press("next");
-		player.Type("1", "Den");
-		player.Press("next");
-		player.Type("1", "Ann");
-		player.Press("next");
-		player.Wait(0.5f);
-		return player;
-	}
-
 	/// <summary>The keys the driver's DiceFlow.Prep and FlowController.StartGame write.</summary>
 	static void Start(Player player, int startIndex, int dice, params string[] names)
 	{
@@ -87,7 +67,7 @@ public class DiceTests
 	[Fact]
 	public void TwoPlayersPlayUntilOneHasDiceLeft()
 	{
-		Player player = Party();
+		Player player = TestSetup.Party(online: true);
 		Assert.Contains("Dice | Roll in secret", player.Show());
 		player.Press("3");
 		Assert.Contains("2 Player minimum (disabled)", player.Show());
@@ -158,7 +138,7 @@ public class DiceTests
 	public void AfterAKnockOutTheNextCycleOpensWithThePlayerAfterTheOpenerWhoHasDice()
 	{
 		// Ann leads; Bob and Cat are gone. One die each, and Cat, the last, opens.
-		Player player = Party();
+		Player player = TestSetup.Party(online: true);
 		Start(player, 2, 1, "Ann", "Bob", "Cat");
 		Roll(player, 0);
 		Roll(player, 0, "Force Roll");
@@ -184,7 +164,7 @@ public class DiceTests
 	{
 		// Ann leads; Bob was in the party at the start and is gone. Bob is second, and the start
 		// index 1 gives him the first wager.
-		Player player = Party();
+		Player player = TestSetup.Party(online: true);
 		Start(player, 1, 2, "Ann", "Bob");
 		Assert.Contains("[1] Force Roll", player.Show());
 		Roll(player, 0);

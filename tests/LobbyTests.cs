@@ -22,23 +22,6 @@ public class LobbyTests
 		return player;
 	}
 
-	/// <summary>Online: region, lobby, party name and player, up to the game list.</summary>
-	static Player OnlineParty(string region = "Europe", string party = "Fun", string name = "Bob")
-	{
-		Player player = Start();
-		player.Press("online");
-		player.Press(region);
-		player.Press("next");
-		player.Wait(0.2f);
-		player.Press("next");
-		player.Type("1", party);
-		player.Press("next");
-		player.Type("1", name);
-		player.Press("next");
-		player.Wait(0.3f);
-		return player;
-	}
-
 	/// <summary>Presses the perma overlay's menu or exit button (a screen may have its own "menu").</summary>
 	static void Perma(Player player, string name)
 	{
@@ -115,7 +98,7 @@ public class LobbyTests
 	[Fact]
 	public void OnlinePartyConnectsToThePickedRegionAndOffersTheLastPartyName()
 	{
-		Player player = OnlineParty();
+		Player player = TestSetup.Party(online: true, name: "Bob");
 		Assert.Contains("== GameSelect ==", player.Show());
 		Assert.Equal("Fun", PhotonNetwork.CurrentRoom.Name);
 		Assert.Equal("eu", PhotonNetwork.CloudRegion);
@@ -264,7 +247,7 @@ public class LobbyTests
 	[Fact]
 	public void PassingLeadershipLetsThePartyPickADriver()
 	{
-		Player player = OnlineParty();
+		Player player = TestSetup.Party(online: true, name: "Bob");
 		Perma(player, "Menu");
 		string screen = player.Show();
 		Assert.Contains("Region Europe", screen);
@@ -283,7 +266,7 @@ public class LobbyTests
 	[Fact]
 	public void DriverChangesGameOrQuitsAGameFromTheMenu()
 	{
-		Player player = OnlineParty();
+		Player player = TestSetup.Party(online: true, name: "Bob");
 		Write(player, (FlowController.SettingInt.Flow, (int)FlowController.Flow.GamePrep, -10), (FlowController.SettingInt.Game, (int)GameType.Verboten, -10));
 		Assert.Contains("== PrepMenu ==", player.Show());
 		Perma(player, "Menu");
@@ -309,7 +292,7 @@ public class LobbyTests
 	[Fact]
 	public void PlayersWhoAreNotDrivingOrNotInTheGameWait()
 	{
-		Player player = OnlineParty();
+		Player player = TestSetup.Party(online: true, name: "Bob");
 		Write(player, (FlowController.SettingString.DriverName, "Zed", -10),
 			(FlowController.SettingInt.Flow, (int)FlowController.Flow.GamePrep, -10), (FlowController.SettingInt.Game, (int)GameType.Verboten, -10));
 		string screen = player.Show();

@@ -34,8 +34,9 @@ static class TestSetup
 		}
 	}
 
-	/// <summary>A new party on the game list: offline ("Local") or online (party "Fun").</summary>
-	public static Player Party(bool online = false)
+	/// <summary>A new party on the game list, the player named as given: offline ("Local") or
+	/// online (region Europe, party "Fun").</summary>
+	public static Player Party(bool online = false, string name = "Ann")
 	{
 		ClearSaves();
 		Scene.Build();
@@ -44,7 +45,7 @@ static class TestSetup
 		if (online)
 		{
 			player.Press("online");
-			player.Press("1");
+			player.Press("Europe");
 			player.Press("next");
 			player.Wait(0.5f);
 			player.Press("next");
@@ -55,7 +56,7 @@ static class TestSetup
 		{
 			player.Press("offline");
 		}
-		player.Type("1", "Ann");
+		player.Type("1", name);
 		player.Press("next");
 		player.Wait(0.5f);
 		return player;
