@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 /// <summary>
 /// The Categories game: prep, countdown, the twelve entries, the review of each category and the
@@ -21,17 +22,6 @@ public class CategoriesTests
 		player.Type("3", seed);
 		player.Press("next");
 		return player;
-	}
-
-	static string WaitFor(Player player, string text, float seconds = 40f)
-	{
-		for (float t = 0; t < seconds && !player.Show().Contains(text); t += 0.5f)
-		{
-			player.Wait(0.5f);
-		}
-		string screen = player.Show();
-		Assert.Contains(text, screen);
-		return screen;
 	}
 
 	/// <summary>The number of the input field that has the focus.</summary>

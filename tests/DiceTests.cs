@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Photon.Pun;
 using Xunit;
 using static DiceFlow;
 using static FlowController;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
+using static TestSetup;
 
 /// <summary>
 /// The Dice game, online, with Ann on this client. The stand-in has one client, so Bob is present
@@ -17,18 +16,6 @@ public class DiceTests
 
 	static (GameType, Enum, object, int) D(Enum key, object value, int index = -10) => (GameType.Dice, key, value, index);
 	static (GameType, Enum, object, int) N(Enum key, object value, int index = -10) => (GameType.None, key, value, index);
-
-	/// <summary>Writes room keys as another client does.</summary>
-	static void Write(Player player, params (GameType game, Enum key, object value, int index)[] keys)
-	{
-		Hashtable properties = new Hashtable();
-		foreach (var k in keys)
-		{
-			properties[instance.SettingToKey(k.game, k.key, k.index)] = k.value;
-		}
-		PhotonNetwork.CurrentRoom.SetCustomProperties(properties);
-		player.Wait(0.2f);
-	}
 
 	/// <summary>The keys the driver's DiceFlow.Prep and FlowController.StartGame write.</summary>
 	static void Start(Player player, int startIndex, int dice, params string[] names)

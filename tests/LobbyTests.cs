@@ -1,8 +1,8 @@
-using ExitGames.Client.Photon;
 using Photon.Pun;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
+using static TestSetup;
 
 /// <summary>
 /// The lobby, the parties, the dialogs, the menu, choosing a driver and waiting, driven from the
@@ -28,18 +28,6 @@ public class LobbyTests
 		string screen = player.Show();
 		screen = screen.Substring(screen.IndexOf("== Perma =="));
 		player.Press(System.Text.RegularExpressions.Regex.Match(screen, @"\[(\d+)\] " + name).Groups[1].Value);
-	}
-
-	/// <summary>Writes room keys as the driver's client would.</summary>
-	static void Write(Player player, params (System.Enum key, object value, int index)[] values)
-	{
-		Hashtable table = new Hashtable();
-		foreach (var v in values)
-		{
-			table[FlowController.instance.SettingToKey(GameType.None, v.key, v.index)] = v.value;
-		}
-		PhotonNetwork.CurrentRoom.SetCustomProperties(table);
-		player.Wait(0.2f);
 	}
 
 	[Fact]
@@ -267,7 +255,8 @@ public class LobbyTests
 	public void DriverChangesGameOrQuitsAGameFromTheMenu()
 	{
 		Player player = TestSetup.Party(online: true, name: "Bob");
-		Write(player, (FlowController.SettingInt.Flow, (int)FlowController.Flow.GamePrep, -10), (FlowController.SettingInt.Game, (int)GameType.Verboten, -10));
+		Write(player, (GameType.None, FlowController.SettingInt.Flow, (int)FlowController.Flow.GamePrep, -10),
+			(GameType.None, FlowController.SettingInt.Game, (int)GameType.Verboten, -10));
 		Assert.Contains("== PrepMenu ==", player.Show());
 		Perma(player, "Menu");
 		Assert.DoesNotContain("Quit game", player.Show());
@@ -275,8 +264,9 @@ public class LobbyTests
 		player.Wait(0.2f);
 		Assert.Contains("== GameSelect ==", player.Show());
 
-		Write(player, (FlowController.SettingInt.Flow, (int)FlowController.Flow.Game, -10), (FlowController.SettingInt.Game, (int)GameType.Verboten, -10),
-			(FlowController.SettingInt.InGamePlayerCount, 1, -10), (FlowController.SettingString.InGamePlayerName, "Bob", 0));
+		Write(player, (GameType.None, FlowController.SettingInt.Flow, (int)FlowController.Flow.Game, -10),
+			(GameType.None, FlowController.SettingInt.Game, (int)GameType.Verboten, -10),
+			(GameType.None, FlowController.SettingInt.InGamePlayerCount, 1, -10), (GameType.None, FlowController.SettingString.InGamePlayerName, "Bob", 0));
 		Perma(player, "Menu");
 		string screen = player.Show();
 		Assert.DoesNotContain("Leave party", screen);
@@ -293,15 +283,16 @@ public class LobbyTests
 	public void PlayersWhoAreNotDrivingOrNotInTheGameWait()
 	{
 		Player player = TestSetup.Party(online: true, name: "Bob");
-		Write(player, (FlowController.SettingString.DriverName, "Zed", -10),
-			(FlowController.SettingInt.Flow, (int)FlowController.Flow.GamePrep, -10), (FlowController.SettingInt.Game, (int)GameType.Verboten, -10));
+		Write(player, (GameType.None, FlowController.SettingString.DriverName, "Zed", -10),
+			(GameType.None, FlowController.SettingInt.Flow, (int)FlowController.Flow.GamePrep, -10),
+			(GameType.None, FlowController.SettingInt.Game, (int)GameType.Verboten, -10));
 		string screen = player.Show();
 		Assert.Contains("== Waiting ==", screen);
 		Assert.Contains("Zed is setting up Verboten", screen);
 		Assert.Contains("In Party \"Fun\"", screen);
 
-		Write(player, (FlowController.SettingInt.InGamePlayerCount, 1, -10), (FlowController.SettingString.InGamePlayerName, "Zed", 0),
-			(FlowController.SettingInt.Flow, (int)FlowController.Flow.Game, -10));
+		Write(player, (GameType.None, FlowController.SettingInt.InGamePlayerCount, 1, -10),
+			(GameType.None, FlowController.SettingString.InGamePlayerName, "Zed", 0), (GameType.None, FlowController.SettingInt.Flow, (int)FlowController.Flow.Game, -10));
 		screen = player.Show();
 		Assert.Contains("== Waiting ==", screen);
 		Assert.Contains("in the middle of Verboten", screen);

@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static TestSetup;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -37,24 +38,6 @@ public class SketchTests
 		player.Press("next");
 		player.Wait(7f);
 		return player.Show();
-	}
-
-	/// <summary>Lets the game run until the screen shows the text, at most the given time.</summary>
-	static string WaitFor(Player player, string text, float seconds)
-	{
-		for (float t = 0; t < seconds && !player.Show().Contains(text); t += 0.5f)
-		{
-			player.Wait(0.5f);
-		}
-		string screen = player.Show();
-		Assert.Contains(text, screen);
-		return screen;
-	}
-
-	/// <summary>A write of a room key, as another client would make it.</summary>
-	static void Write<T>(Enum key, T value, int index = -10, GameType game = GameType.Sketch)
-	{
-		Flow.QueueProperty(game, key, value, index);
 	}
 
 	static string Word(int index) => Flow.sketch.GetCardData(index).word;
@@ -148,13 +131,12 @@ public class SketchTests
 	{
 		Player player = ToTeams();
 		int bob = FlowController.PlayerNameToHash("Bob");
-		Write(FlowController.SettingInt.Team, (int)SketchFlow.Team.Drawer, bob);
-		Write(FlowController.SettingInt.TotalScore, 3, bob);
-		player.Wait(0.1f);
+		Write(player, (GameType.Sketch, FlowController.SettingInt.Team, (int)SketchFlow.Team.Drawer, bob),
+			(GameType.Sketch, FlowController.SettingInt.TotalScore, 3, bob));
 		player.Press("4");
 		player.Press("next");
-		Write(FlowController.SettingString.InGamePlayerName, "Bob", 1, GameType.None);
-		Write(FlowController.SettingInt.InGamePlayerCount, 2, game: GameType.None);
+		Write(player, (GameType.None, FlowController.SettingString.InGamePlayerName, "Bob", 1),
+			(GameType.None, FlowController.SettingInt.InGamePlayerCount, 2, -10));
 		player.Wait(7f);
 		string screen = player.Show();
 		Assert.Contains("Guess the word", screen);
@@ -169,10 +151,9 @@ public class SketchTests
 		{
 			drawing.vals[i, i] = true;
 		}
-		Write(SketchFlow.SketchString.DrawingData, drawing.Encode());
-		// One guessed, one passed.
-		Write(SketchFlow.SketchString.History, "ab");
-		Write(GameFlow.GameInt.Step, 2);
+		// With it the history: one guessed, one passed.
+		Write(player, (GameType.Sketch, SketchFlow.SketchString.DrawingData, drawing.Encode(), -10),
+			(GameType.Sketch, SketchFlow.SketchString.History, "ab", -10), (GameType.Sketch, GameFlow.GameInt.Step, 2, -10));
 		player.Wait(0.5f);
 		screen = player.Show();
 
@@ -284,18 +265,16 @@ public class SketchTests
 		Player player = ToTeams();
 		player.Press("3");
 		int bob = FlowController.PlayerNameToHash("Bob");
-		Write(FlowController.SettingInt.Team, (int)SketchFlow.Team.Spectator, bob);
-		Write(FlowController.SettingString.InGamePlayerName, "Ann", 0, GameType.None);
-		Write(FlowController.SettingString.InGamePlayerName, "Bob", 1, GameType.None);
-		Write(FlowController.SettingInt.InGamePlayerCount, 2, game: GameType.None);
-		player.Wait(0.1f);
+		Write(player, (GameType.Sketch, FlowController.SettingInt.Team, (int)SketchFlow.Team.Spectator, bob),
+			(GameType.None, FlowController.SettingString.InGamePlayerName, "Ann", 0),
+			(GameType.None, FlowController.SettingString.InGamePlayerName, "Bob", 1),
+			(GameType.None, FlowController.SettingInt.InGamePlayerCount, 2, -10));
 
 		int total = 0;
 		// Wins less passes beyond one free skip, never below zero; flagged cards count for nothing.
 		foreach ((string history, int expected) in new[] { ("", 0), ("aab", 2), ("abb", 0), ("abbbb", 0), ("aaabbc", 2), ("cc", 0) })
 		{
-			Write(SketchFlow.SketchString.History, history);
-			player.Wait(0.1f);
+			Write(player, (GameType.Sketch, SketchFlow.SketchString.History, history, -10));
 			Flow.sketch.GetResults(out int score, out string names, out List<int> winners);
 			player.Wait(0.1f);
 			total += expected;

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Photon.Pun;
 using Xunit;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 // The engine and Photon stand-ins keep their world in static state: one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -60,5 +62,29 @@ static class TestSetup
 		player.Press("next");
 		player.Wait(0.5f);
 		return player;
+	}
+
+	/// <summary>Lets the game run until the screen shows the text, at most the given time.</summary>
+	public static string WaitFor(Player player, string text, float seconds = 40f)
+	{
+		for (float t = 0; t < seconds && !player.Show().Contains(text); t += 0.5f)
+		{
+			player.Wait(0.5f);
+		}
+		string screen = player.Show();
+		Assert.Contains(text, screen);
+		return screen;
+	}
+
+	/// <summary>Writes room keys as another client's FlowController or game flow would.</summary>
+	public static void Write(Player player, params (GameType game, Enum key, object value, int index)[] keys)
+	{
+		Hashtable table = new Hashtable();
+		foreach (var (game, key, value, index) in keys)
+		{
+			table[FlowController.instance.SettingToKey(game, key, index)] = value;
+		}
+		PhotonNetwork.CurrentRoom.SetCustomProperties(table);
+		player.Wait(0.2f);
 	}
 }

@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Photon.Pun;
 using UnityEngine;
 using Xunit;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
+using static TestSetup;
 
 /// <summary>
 /// Game select, prep, team select, countdown, the Verboten game, wrap-up, results and scores,
@@ -43,18 +42,6 @@ public class VerbotenTests
 		string body = TestSetup.cardServer.Answer("POST", "/cards", new Dictionary<string, string>
 			{ ["game"] = "verboten", ["index"] = index.ToString(), ["seed"] = seed.ToString(), ["count"] = "25" });
 		return body.Split('\n').Select(line => line.Split('|')).ToList();
-	}
-
-	/// <summary>Writes room keys as another client's FlowController or VerbotenFlow would.</summary>
-	static void Write(Player player, params (GameType game, Enum key, object value, int index)[] keys)
-	{
-		Hashtable table = new Hashtable();
-		foreach (var (game, key, value, index) in keys)
-		{
-			table[Flow.SettingToKey(game, key, index)] = value;
-		}
-		PhotonNetwork.CurrentRoom.SetCustomProperties(table);
-		player.Wait(0.2f);
 	}
 
 	/// <summary>Bob joins the in-game list (as the driver's StartGame would write it) on a team.</summary>
