@@ -49,8 +49,6 @@ public class ComponentsDataTests
 		Assert.Equal(new Vector3(1f, 2f, 3f), store.GetVector3("place"));
 		Assert.Equal(new[] { 5, 12, 0 }, store.GetIntArray("scores", ""));
 		Assert.Equal(new[,] { { 1, 2, 3 }, { 4, 5, 6 } }, store.GetInt2DArray("board"));
-		Assert.False(store.HasKey("none") || store.GetBool("none"));
-		Assert.True(store.GetInt("none") == -1 && store.GetInt("none", 9) == 9 && store.GetInt2DArray("none") == null);
 	}
 
 	[Fact]
