@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Photon.Pun;
 using Xunit;
 using static DiceFlow;
 using static FlowController;
-using Hashtable = ExitGames.Client.Photon.Hashtable;
+using static TestSetup;
 
 /// <summary>
 /// The Dice game, online, with Ann on this client. The stand-in has one client, so Bob is present
@@ -17,38 +16,6 @@ public class DiceTests
 
 	static (GameType, Enum, object, int) D(Enum key, object value, int index = -10) => (GameType.Dice, key, value, index);
 	static (GameType, Enum, object, int) N(Enum key, object value, int index = -10) => (GameType.None, key, value, index);
-
-	/// <summary>Writes room keys as another client does.</summary>
-	static void Write(Player player, params (GameType game, Enum key, object value, int index)[] keys)
-	{
-		Hashtable properties = new Hashtable();
-		foreach (var k in keys)
-		{
-			properties[instance.SettingToKey(k.game, k.key, k.index)] = k.value;
-		}
-		PhotonNetwork.CurrentRoom.SetCustomProperties(properties);
-		player.Wait(0.2f);
-	}
-
-	/// <summary>Ann creates the online party "Den" and leads it: the game list shows.</summary>
-	static Player Party()
-	{
-		TestSetup.ClearSaves();
-		Scene.Build();
-		Player player = new Player();
-		player.Wait(0.5f);
-		player.Press("online");
-		player.Press("1");
-		player.Press("next");
-		player.Wait(0.5f);
-		player.Press("next");
-		player.Type("1", "Den");
-		player.Press("next");
-		player.Type("1", "Ann");
-		player.Press("next");
-		player.Wait(0.5f);
-		return player;
-	}
 
 	/// <summary>The keys the driver's DiceFlow.Prep and FlowController.StartGame write.</summary>
 	static void Start(Player player, int startIndex, int dice, params string[] names)
@@ -87,7 +54,7 @@ public class DiceTests
 	[Fact]
 	public void TwoPlayersPlayUntilOneHasDiceLeft()
 	{
-		Player player = Party();
+		Player player = TestSetup.Party(online: true);
 		Assert.Contains("Dice | Roll in secret", player.Show());
 		player.Press("3");
 		Assert.Contains("2 Player minimum (disabled)", player.Show());
@@ -158,7 +125,7 @@ public class DiceTests
 	public void AfterAKnockOutTheNextCycleOpensWithThePlayerAfterTheOpenerWhoHasDice()
 	{
 		// Ann leads; Bob and Cat are gone. One die each, and Cat, the last, opens.
-		Player player = Party();
+		Player player = TestSetup.Party(online: true);
 		Start(player, 2, 1, "Ann", "Bob", "Cat");
 		Roll(player, 0);
 		Roll(player, 0, "Force Roll");
@@ -184,7 +151,7 @@ public class DiceTests
 	{
 		// Ann leads; Bob was in the party at the start and is gone. Bob is second, and the start
 		// index 1 gives him the first wager.
-		Player player = Party();
+		Player player = TestSetup.Party(online: true);
 		Start(player, 1, 2, "Ann", "Bob");
 		Assert.Contains("[1] Force Roll", player.Show());
 		Roll(player, 0);
