@@ -39,10 +39,7 @@ public class TransitionUI_Fade : ScreenUI
 	#region Internal
 	private void SetAlpha(float alpha)
 	{
-		if (_fadeGroup != null)
-		{
-			_fadeGroup.alpha = alpha;
-		}
+		_fadeGroup.alpha = alpha;
 	}
 	#endregion
 }

@@ -25,8 +25,7 @@ public static class UtilsGameObjects
 	/// </summary>
 	public static void Pool(Poolable poolable)
 	{
-		PoolManager manager = PoolManager.instance;
-		if (manager == null || manager.TakeBack(poolable))
+		if (PoolManager.instance.TakeBack(poolable))
 		{
 			PoolableUI poolableUI = poolable as PoolableUI;
 			if (poolableUI != null)

@@ -48,10 +48,11 @@ public class ComponentsGridTests
 		palette.typesToColor = new[] { Color.white, Color.black, Color.red };
 		palette.typesToElement = new GridElement[] { null, null, prefab.GetComponent<Element>() };
 		root.AddComponent<ScreenManager>();
+		root.AddComponent<PoolManager>();
 		var fade = new GameObject("fade");
 		fade.transform.SetParent(root.transform);
 		fade.AddComponent<Canvas>();
-		fade.AddComponent<TransitionUI_Fade>();
+		ComponentsMotionTests.Set(fade.AddComponent<TransitionUI_Fade>(), "_fadeGroup", fade.AddComponent<CanvasGroup>());
 		var instance = root.AddComponent<Instance>();
 		instance.elementParent = new GameObject("elements").transform;
 		var manager = root.AddComponent<Manager>();

@@ -14,7 +14,7 @@ public class ComponentsMotionTests
 		}
 	}
 
-	static void Set(object target, string field, object value) =>
+	internal static void Set(object target, string field, object value) =>
 		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 
 	static GameObject Asleep()
