@@ -22,14 +22,6 @@ public class LobbyTests
 		return player;
 	}
 
-	/// <summary>Presses the perma overlay's menu or exit button (a screen may have its own "menu").</summary>
-	static void Perma(Player player, string name)
-	{
-		string screen = player.Show();
-		screen = screen.Substring(screen.IndexOf("== Perma =="));
-		player.Press(System.Text.RegularExpressions.Regex.Match(screen, @"\[(\d+)\] " + name).Groups[1].Value);
-	}
-
 	[Fact]
 	public void SplashShowsVersionMenuAndSoundPopupOnlyOnSplash()
 	{
@@ -122,15 +114,7 @@ public class LobbyTests
 		Perma(player, "Menu");
 		player.Press("leave");
 		player.Wait(0.2f);
-		player.Press("online");
-		player.Press("next");
-		player.Wait(0.2f);
-		player.Press("next");
-		player.Type("1", "Zoo");
-		player.Press("next");
-		player.Type("1", "Cy");
-		player.Press("next");
-		player.Wait(0.3f);
+		Join(player, true, "Cy", "Zoo");
 		Assert.Contains("== GameSelect ==", player.Show());
 		Assert.True(FlowController.instance.IsDriver());
 		Perma(player, "Menu");

@@ -44,6 +44,14 @@ static class TestSetup
 		Scene.Build();
 		Player player = new Player();
 		player.Wait(0.5f);
+		Join(player, online, name, "Fun");
+		return player;
+	}
+
+	/// <summary>From the splash to the game list: offline, or online in region Europe and the party
+	/// named.</summary>
+	public static void Join(Player player, bool online, string name, string party)
+	{
 		if (online)
 		{
 			player.Press("online");
@@ -51,7 +59,7 @@ static class TestSetup
 			player.Press("next");
 			player.Wait(0.5f);
 			player.Press("next");
-			player.Type("1", "Fun");
+			player.Type("1", party);
 			player.Press("next");
 		}
 		else
@@ -61,7 +69,14 @@ static class TestSetup
 		player.Type("1", name);
 		player.Press("next");
 		player.Wait(0.5f);
-		return player;
+	}
+
+	/// <summary>Presses the perma overlay's menu or exit button (a screen may have its own "menu").</summary>
+	public static void Perma(Player player, string name)
+	{
+		string screen = player.Show();
+		screen = screen.Substring(screen.IndexOf("== Perma =="));
+		player.Press(System.Text.RegularExpressions.Regex.Match(screen, @"\[(\d+)\] " + name).Groups[1].Value);
 	}
 
 	/// <summary>Lets the game run until the screen shows the text, at most the given time.</summary>

@@ -188,8 +188,7 @@ public class VerbotenTests
 		Assert.DoesNotContain("Total:", screen);
 		player.Press("Exit");
 		player.Press("1");
-		// The prep has a "menu" button of its own: [5] is the overlay's.
-		player.Press("5");
+		Perma(player, "Menu");
 		Assert.Contains("Ann | Total: 2 | Round: 2 | (winner)", player.Show());
 		Assert.Empty(player.TakeExceptions());
 	}
