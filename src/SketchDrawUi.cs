@@ -81,8 +81,8 @@ public class SketchDrawUi : MonoBehaviour
     {
         // Update the text right away
         WordData card = FlowController.instance.sketch.GetCardData(index);
-        // index is zero-based, so card 0 shows as 1.
-        _headerTextUi.text = string.Format(_headerFormatString, index + 1, card.word);
+        // index is zero-based, so card 0 shows as 1; a step past the downloaded cards shows no word.
+        _headerTextUi.text = string.Format(_headerFormatString, index + 1, (card != null) ? card.word : string.Empty);
         
         // Each new card starts with an empty drawing.
         _sketchImageUi.ClearAll();

@@ -60,6 +60,10 @@ public class SketchSpectateUi : MonoBehaviour {
         // Each entry is prepended, so the newest word appears at the top of the list.
         for (int i = 0; i < history.Count; i++) {
             WordData data = FlowController.instance.sketch.GetCardData(i);
+            // A step past the downloaded cards has no word to list.
+            if (data == null) {
+                continue;
+            }
             switch (history[i]) {
                 case SketchFlow.History.Win:
                     historyText = data.word + "\n" + historyText;

@@ -127,6 +127,23 @@ public class SketchTests
 	}
 
 	[Fact]
+	public void ADrawerPastTheDownloadedWordsSeesNoWord()
+	{
+		// The driver's service sent one word, so the other slots stay empty.
+		Player player = ToTeams();
+		Play(player, "3");
+		var keys = new (GameType, Enum, object, int)[SketchFlow.MaxCardsPerRound];
+		for (int i = 0; i < keys.Length; i++)
+		{
+			keys[i] = (GameType.Sketch, SketchFlow.SketchString.WordData, i == 0 ? "7|kite" : string.Empty, i);
+		}
+		Write(player, keys);
+		player.Press("correct");
+		Assert.Contains("Word 2:\n", player.Show());
+		Assert.Empty(player.TakeExceptions());
+	}
+
+	[Fact]
 	public void GuesserSeesTheDrawingTheDrawersAndTheHistory()
 	{
 		Player player = ToTeams();
