@@ -262,9 +262,9 @@ public class SketchFlow : GameFlow
 		_gameUi.SetFlagStatus();
 
 		// From web
-		bool isError = false;
+		bool isError = true;
 		// Uses the current step as the card index; with no card found, no request is sent and the
-		// outcome shows as flagged.
+		// outcome shows as an error.
 		WordData wordData = GetCardData(Get(GameInt.Step, -1));
 		if (wordData != null)
 		{

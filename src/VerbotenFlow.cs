@@ -264,8 +264,8 @@ public class VerbotenFlow : GameFlow
 		_gameUi.SetFlagStatus();
 
 		// From web
-		bool isError = false;
-		// With no card at this step no request is made, and the outcome still shows as flagged.
+		bool isError = true;
+		// With no card at this step no request is made, and the outcome shows as an error.
 		VerbotenCardData wordData = GetCardData(Get(GameInt.Step, -1));
 		if (wordData != null)
 		{
