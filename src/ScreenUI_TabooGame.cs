@@ -221,8 +221,11 @@ public class ScreenUI_TabooGame : ScreenUI
     public void SetFlagOutcome(string result)
     {
         _flagTextUi.text = result;
-        // Starting another outcome while one is running leaves the older routine going, and it may
-        // hide the panel early.
+        // An older outcome's routine is stopped, so it cannot hide the panel early.
+        if (_flagRoutine != null)
+        {
+            StopCoroutine(_flagRoutine);
+        }
         _flagRoutine = StartCoroutine(ExecuteFlag());
     }
 

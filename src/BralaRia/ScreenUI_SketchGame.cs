@@ -162,6 +162,10 @@ namespace BralaRia
         public void SetFlagOutcome(string result)
         {
             _flagTextUi.text = result;
+            if (_flagRoutine != null)
+            {
+                StopCoroutine(_flagRoutine);
+            }
             _flagRoutine = StartCoroutine(ExecuteFlag());
         }
 
