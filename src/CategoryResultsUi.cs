@@ -61,7 +61,7 @@ public class CategoryResultsUi : MonoBehaviour
 			}
 			CategoryMarkUi_Simple poolable = PoolManager.instance.GetPoolable(_categoryPrefabUi);
 			poolable.cachedTransform.SetParent(_categoryParentHandle, false);
-			poolable.SetEntry(entries[i].playerId, entries[i].playerEntry, true);
+			poolable.SetEntry(entries[i].playerId, entries[i].playerEntry, _categoryUis.Count % 2 == 1);
 			_categoryUis.Add(poolable);
 		}
 		_nextButtonUi.interactable = true;
