@@ -115,7 +115,7 @@ public class DiceResultsUi : MonoBehaviour
     public void SetForceSkipEnabled(bool isEnabled)
     {
         _forceSkipEnableHandle.SetActive(isEnabled);
-        _lastOfflineList.Clear();
+        _lastOfflineList = new List<int>();
     }
 
 	/// <summary>
