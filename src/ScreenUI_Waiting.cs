@@ -61,8 +61,7 @@ public class ScreenUI_Waiting : ScreenUI
     {
         // Server label
         string server = FlowController.instance.GetRegionName();
-        // The second bold tag here is an opening tag, not a closing one.
-        _regionTextUi.text = string.Format("Region <b>{0}<b>", server);
+        _regionTextUi.text = string.Format("Region <b>{0}</b>", server);
 
         // Party label
         string party = FlowController.instance.roomName;
@@ -80,8 +79,8 @@ public class ScreenUI_Waiting : ScreenUI
             FlowController.Flow currentFlow = FlowController.instance.GetFlow();
             if (currentFlow == FlowController.Flow.GameSelect)
             {
-                // During game select the game name still fills {2}, ahead of the added text.
-                content += "picking a game to play";
+                // During game select no game is chosen yet, so the message names none.
+                content = "<b>{0}</b>\n\n{1} is picking a game to play";
             }
 
             // _quips must not be empty, or the index is out of range.

@@ -267,8 +267,9 @@ public class LobbyTests
 	public void PlayersWhoAreNotDrivingOrNotInTheGameWait()
 	{
 		Player player = TestSetup.Party(online: true, name: "Bob");
-		Write(player, (GameType.None, FlowController.SettingString.DriverName, "Zed", -10),
-			(GameType.None, FlowController.SettingInt.Flow, (int)FlowController.Flow.GamePrep, -10),
+		Write(player, (GameType.None, FlowController.SettingString.DriverName, "Zed", -10));
+		Assert.Contains("Zed is picking a game to play", player.Show());
+		Write(player, (GameType.None, FlowController.SettingInt.Flow, (int)FlowController.Flow.GamePrep, -10),
 			(GameType.None, FlowController.SettingInt.Game, (int)GameType.Verboten, -10));
 		string screen = player.Show();
 		Assert.Contains("== Waiting ==", screen);
