@@ -14,6 +14,7 @@ public class PartyListUi : MonoBehaviourPunCallbacks
 	private Transform _partyButtonParent = null;
 
 	private List<PartyButtonUi> _cachedButtonUis = new List<PartyButtonUi>();
+	private Dictionary<string, RoomInfo> _cachedRooms = new Dictionary<string, RoomInfo>();
 
 	[SerializeField]
 	private GameObject _emptyEnableHandle = null;
@@ -28,9 +29,22 @@ public class PartyListUi : MonoBehaviourPunCallbacks
 
     public override void OnRoomListUpdate(List<RoomInfo> roomList)
 	{
-		// The whole list is pooled and rebuilt rather than patched, so each update reflects only
-		// the rooms passed in that call.
+		// An update holds only the rooms that changed: they are merged into the cached rooms, and
+		// the whole list is pooled and rebuilt from those.
 		Reset();
+
+		for (int i = 0; i < roomList.Count; i++)
+        {
+			if (roomList[i].RemovedFromList)
+			{
+				_cachedRooms.Remove(roomList[i].Name);
+			}
+			else
+			{
+				_cachedRooms[roomList[i].Name] = roomList[i];
+			}
+        }
+		roomList = new List<RoomInfo>(_cachedRooms.Values);
 
 		for (int i = 0; i < roomList.Count; i++)
         {
@@ -40,7 +54,7 @@ public class PartyListUi : MonoBehaviourPunCallbacks
 			_cachedButtonUis.Add(buttonUi);
         }
 
-		// The empty-state object is shown only when the update holds no rooms.
+		// The empty-state object is shown only when no rooms are cached.
 		_emptyEnableHandle.SetActive(roomList.Count <= 0);
 	}
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Photon.Pun;
+using Photon.Realtime;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
@@ -119,6 +121,25 @@ public class LobbyTests
 		Assert.True(FlowController.instance.IsDriver());
 		Perma(player, "Menu");
 		Assert.DoesNotContain("Ann", player.Show());
+		Assert.Empty(player.TakeExceptions());
+	}
+
+	[Fact]
+	public void ThePartyListKeepsUnchangedPartiesAndDropsRemovedOnes()
+	{
+		Player player = Start();
+		player.Press("online");
+		player.Press("Europe");
+		player.Press("next");
+		player.Wait(0.5f);
+		PartyListUi list = Object.FindObjectOfType<PartyListUi>();
+		list.OnRoomListUpdate(new List<RoomInfo> { new RoomInfo { Name = "Fun" }, new RoomInfo { Name = "Jam" } });
+		list.OnRoomListUpdate(new List<RoomInfo> { new RoomInfo { Name = "Jam", PlayerCount = 2 } });
+		Assert.Contains("] Fun", player.Show());
+		list.OnRoomListUpdate(new List<RoomInfo> { new RoomInfo { Name = "Fun", RemovedFromList = true } });
+		string screen = player.Show();
+		Assert.DoesNotContain("] Fun", screen);
+		Assert.Contains("] Jam", screen);
 		Assert.Empty(player.TakeExceptions());
 	}
 

@@ -21,6 +21,7 @@ namespace Photon.Realtime
 		public int PlayerCount { get; internal set; }
 		public int MaxPlayers { get; internal set; }
 		public bool IsOpen { get; internal set; } = true;
+		public bool RemovedFromList;
 		public Hashtable CustomProperties { get; } = new Hashtable();
 	}
 
