@@ -23,12 +23,18 @@ public class PlayerListBuilderUi : MonoBehaviour
 
     /// <summary>
     /// Subscribed once in Awake, not OnEnable, so updates still arrive while disabled but are
-    /// ignored below.
+    /// ignored below; unsubscribed in OnDestroy.
     /// </summary>
     private void Awake()
     {
         if (_autoBuild)
         { FlowController.instance.OnRoomUpdated += OnRoomUpdated; }
+    }
+
+    private void OnDestroy()
+    {
+        if (_autoBuild)
+        { FlowController.instance.OnRoomUpdated -= OnRoomUpdated; }
     }
 
     private void OnRoomUpdated(List<string> keys)

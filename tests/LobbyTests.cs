@@ -238,6 +238,19 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void ADestroyedPlayerListBuildsNoMoreOnRoomUpdates()
+	{
+		Player player = TestSetup.Party(online: true, name: "Bob");
+		Perma(player, "Menu");
+		PlayerListBuilderUi list = Object.FindObjectOfType<PlayerListBuilderUi>();
+		Object.Destroy(Object.Instantiate(list.gameObject, list.transform.parent));
+		int badges = Object.FindObjectsOfType<PlayerIconUi>().Length;
+		Write(player, (GameType.None, FlowController.SettingInt.Flow, (int)FlowController.Flow.GameSelect, -10));
+		Assert.Equal(badges, Object.FindObjectsOfType<PlayerIconUi>().Length);
+		Assert.Empty(player.TakeExceptions());
+	}
+
+	[Fact]
 	public void PassingLeadershipLetsThePartyPickADriver()
 	{
 		Player player = TestSetup.Party(online: true, name: "Bob");
