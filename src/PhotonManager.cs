@@ -399,6 +399,13 @@ public class PhotonManager : MonoBehaviourPunCallbacks
 				keys.Add(key);
 			}
 		}
+		else
+		{
+			foreach (string key in _localProperties.Keys)
+			{
+				keys.Add(key);
+			}
+		}
 
 		return keys;
 	}
