@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Photon.Pun;
+using Photon.Realtime;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
@@ -123,6 +125,25 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void ThePartyListKeepsUnchangedPartiesAndDropsRemovedOnes()
+	{
+		Player player = Start();
+		player.Press("online");
+		player.Press("Europe");
+		player.Press("next");
+		player.Wait(0.5f);
+		PartyListUi list = Object.FindObjectOfType<PartyListUi>();
+		list.OnRoomListUpdate(new List<RoomInfo> { new RoomInfo { Name = "Fun" }, new RoomInfo { Name = "Jam" } });
+		list.OnRoomListUpdate(new List<RoomInfo> { new RoomInfo { Name = "Jam", PlayerCount = 2 } });
+		Assert.Contains("] Fun", player.Show());
+		list.OnRoomListUpdate(new List<RoomInfo> { new RoomInfo { Name = "Fun", RemovedFromList = true } });
+		string screen = player.Show();
+		Assert.DoesNotContain("] Fun", screen);
+		Assert.Contains("] Jam", screen);
+		Assert.Empty(player.TakeExceptions());
+	}
+
+	[Fact]
 	public void BackGoesWhereTheLobbySaysAndDisconnectsInTheLobby()
 	{
 		Player player = Start();
@@ -217,6 +238,19 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void ADestroyedPlayerListBuildsNoMoreOnRoomUpdates()
+	{
+		Player player = TestSetup.Party(online: true, name: "Bob");
+		Perma(player, "Menu");
+		PlayerListBuilderUi list = Object.FindObjectOfType<PlayerListBuilderUi>();
+		Object.Destroy(Object.Instantiate(list.gameObject, list.transform.parent));
+		int badges = Object.FindObjectsOfType<PlayerIconUi>().Length;
+		Write(player, (GameType.None, FlowController.SettingInt.Flow, (int)FlowController.Flow.GameSelect, -10));
+		Assert.Equal(badges, Object.FindObjectsOfType<PlayerIconUi>().Length);
+		Assert.Empty(player.TakeExceptions());
+	}
+
+	[Fact]
 	public void PassingLeadershipLetsThePartyPickADriver()
 	{
 		Player player = TestSetup.Party(online: true, name: "Bob");
@@ -267,8 +301,9 @@ public class LobbyTests
 	public void PlayersWhoAreNotDrivingOrNotInTheGameWait()
 	{
 		Player player = TestSetup.Party(online: true, name: "Bob");
-		Write(player, (GameType.None, FlowController.SettingString.DriverName, "Zed", -10),
-			(GameType.None, FlowController.SettingInt.Flow, (int)FlowController.Flow.GamePrep, -10),
+		Write(player, (GameType.None, FlowController.SettingString.DriverName, "Zed", -10));
+		Assert.Contains("Zed is picking a game to play", player.Show());
+		Write(player, (GameType.None, FlowController.SettingInt.Flow, (int)FlowController.Flow.GamePrep, -10),
 			(GameType.None, FlowController.SettingInt.Game, (int)GameType.Verboten, -10));
 		string screen = player.Show();
 		Assert.Contains("== Waiting ==", screen);
