@@ -20,8 +20,11 @@ public class AnimateFadeUI : AnimateFade {
 
   protected override void ApplyAlpha (float alpha) {
     fadeGroup.alpha = alpha;
-    // At zero alpha the group's object is deactivated as well as made transparent.
-    fadeGroup.gameObject.SetActive(alpha>0);
+    // At zero alpha the group's object is deactivated as well as made transparent, unless it is
+    // the fader's own object, which must stay active to run its fades.
+    if (fadeGroup.gameObject != gameObject) {
+      fadeGroup.gameObject.SetActive(alpha>0);
+    }
 
     bool hasAlpha = alpha > 0f;
     fadeGroup.interactable = hasAlpha && _interactive;

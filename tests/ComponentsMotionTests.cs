@@ -189,6 +189,28 @@ public class ComponentsMotionTests
 	}
 
 	[Fact]
+	public void AFadeOfItsOwnGroupAnimatesAndEndsOnce()
+	{
+		PlayerLoop.Reset();
+		GameObject go = Asleep();
+		var ui = go.AddComponent<AnimateFadeUI>();
+		ui.fadeGroup = go.AddComponent<CanvasGroup>();
+		ui.fadeDuration = 0.5f;
+		ui.hideOnStart = true;
+		go.SetActive(true);
+		Run(0.02f);
+		int done = 0;
+		ui.OnTransitionComplete += () => done++;
+		ui.SetVisible(true);
+		Run(0.1f);
+		Assert.InRange(ui.fadeGroup.alpha, 0.1f, 0.3f);
+		Run(0.5f);
+		ui.SetVisible(false);
+		Run(0.6f);
+		Assert.True(ui.fadeGroup.alpha == 0f && done == 2);
+	}
+
+	[Fact]
 	public void FlashesRunOnceOrLoopAndColoursBlend()
 	{
 		PlayerLoop.Reset();
