@@ -22,9 +22,10 @@ public class CardStack : MonoBehaviour {
     public int count { get { return _cards.Count; } }
 
     /// <summary>
-    /// Forgets the cards without pooling them; the objects themselves are left as they are.
+    /// Returns the cards to the pool and forgets them.
     /// </summary>
     public void Clear() {
+        UtilsGameObjects.Pool(_cards);
         _cards.Clear();
     }
 

@@ -27,6 +27,9 @@ public class MainCardUi : MonoBehaviour {
 
     void OnEnableUpdated(bool isEnabled) {
         _deckStack.Clear();
+        if (_activeCardUi != null) {
+            UtilsGameObjects.Pool(_activeCardUi);
+        }
         _activeCardUi = null;
     }
 
