@@ -86,9 +86,9 @@ public class CardStack : MonoBehaviour {
                 anchorIndex = (_cards.Count - 1 - i);
             }
             if (_isCentered) {
-                // Shifts by half the count; with 4 cards the offsets become -2, -1, 0, 1, not
+                // Shifts by half the spread; with 4 cards the offsets become -1.5, -0.5, 0.5, 1.5,
                 // symmetric about the target.
-                anchorIndex -= _cards.Count*0.5f;
+                anchorIndex -= (_cards.Count - 1)*0.5f;
             }
             cardOffset = _direction * _distancePerCard * anchorIndex;
 
