@@ -59,6 +59,16 @@ public class InterpScale : MonoBehaviour {
     }
   }
 
+  void OnDestroy () {
+    // The interpers may outlive this component, so the handlers added in Awake are removed.
+    if (_curveInterper != null && _curveInterper.guishSpring != null) {
+      _curveInterper.guishSpring.OnInterpUpdated -= OnCurveInterpUpdated;
+    }
+    if (_springInterper != null) {
+      _springInterper.OnInterpUpdated -= OnSpringInterpUpdated;
+    }
+  }
+
 
   /// <summary>
   /// Moves scaleTransform by -offset and its children by +offset. At the original scale the
