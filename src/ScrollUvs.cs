@@ -23,9 +23,9 @@ public class ScrollUvs : MonoBehaviour
 
 	private void Start()
 	{
-		// Works on a private copy of the material so the scrolling offset does not reach other
-		// renderers that share it.
-		_mat = new Material(_renderer.material);
+		// Works on a private copy of the shared material so the scrolling offset does not reach
+		// other renderers that share it; the copy is destroyed with this component.
+		_mat = new Material(_renderer.sharedMaterial);
 		_renderer.material = _mat;
 		// The offset wraps at the texture scale, so one full tile scrolls with no visible jump.
 		_max = _mat.mainTextureScale;
@@ -41,5 +41,13 @@ public class ScrollUvs : MonoBehaviour
 		_offset.y = UtilsMath.Mod(_offset.y, _max.y);
 
 		_mat.mainTextureOffset = _offset;
+	}
+
+	private void OnDestroy()
+	{
+		if (_mat != null)
+		{
+			Destroy(_mat);
+		}
 	}
 }

@@ -55,6 +55,7 @@ namespace UnityEngine
         [SerializeField] Material m_Material;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public Material material { get => m_Material ??= Material.CreateDefault(); set => m_Material = value; }
+        public Material sharedMaterial { get => material; set => material = value; }
     }
 
     public class SpriteRenderer : Renderer
