@@ -25,27 +25,6 @@ public class ComponentsSceneTests
 	}
 
 	[Fact]
-	public void TheCluersCardGoesWhenTheirViewIsHiddenAndShownAgain()
-	{
-		Player player = TestSetup.Party();
-		player.Press("1");
-		player.Press("next");
-		player.Wait(0.5f);
-		player.Press("3");
-		player.Press("next");
-		player.Wait(6f);
-		string first = FlowController.instance.verbotenFlow.GetCardData(0).word + " |";
-		Assert.Contains(first, player.Show());
-		int ann = FlowController.instance.playerId;
-		TestSetup.Write(player, (GameType.Verboten, FlowController.SettingInt.Team, (int)VerbotenFlow.Team.Spectator, ann), (GameType.Verboten, GameFlow.GameInt.Step, 1, -10));
-		TestSetup.Write(player, (GameType.Verboten, FlowController.SettingInt.Team, (int)VerbotenFlow.Team.Cluer, ann), (GameType.Verboten, GameFlow.GameInt.Step, 2, -10));
-		player.Wait(1f);
-		Assert.DoesNotContain(first, player.Show());
-		Assert.Equal(6, Object.FindObjectsOfType<CardUi>().Length);
-		Assert.Empty(player.TakeExceptions());
-	}
-
-	[Fact]
 	public void CamerasTagsAndACharacter()
 	{
 		PlayerLoop.Reset();

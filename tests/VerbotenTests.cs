@@ -246,6 +246,21 @@ public class VerbotenTests
 	}
 
 	[Fact]
+	public void TheCluersCardGoesWhenTheirViewIsHiddenAndShownAgain()
+	{
+		Player player = Round("3");
+		string first = Flow.verbotenFlow.GetCardData(0).word + " |";
+		Assert.Contains(first, player.Show());
+		int ann = Flow.playerId;
+		Write(player, (GameType.Verboten, FlowController.SettingInt.Team, (int)VerbotenFlow.Team.Spectator, ann), (GameType.Verboten, GameFlow.GameInt.Step, 1, -10));
+		Write(player, (GameType.Verboten, FlowController.SettingInt.Team, (int)VerbotenFlow.Team.Cluer, ann), (GameType.Verboten, GameFlow.GameInt.Step, 2, -10));
+		player.Wait(1f);
+		Assert.DoesNotContain(first, player.Show());
+		Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<CardUi>().Length);
+		Assert.Empty(player.TakeExceptions());
+	}
+
+	[Fact]
 	public void SpectatorsSeeTheCluersAndTheStacksOfPlayedCards()
 	{
 		List<string[]> cards = Deal(2, 41);
