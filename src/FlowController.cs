@@ -164,7 +164,7 @@ public class FlowController : MonoBehaviour
     private bool _isAlt = false;
 
     // Most of our keys will use -10 because they aren't indexed.
-    private const int InvalidIndex = -10;
+    public const int InvalidIndex = -10;
 
     /// <summary>
     /// Set by Join when this client creates the room, and read once the room is entered so that the

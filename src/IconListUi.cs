@@ -73,7 +73,7 @@ public class IconListUi : MonoBehaviour
 			int currentIndex = FlowController.instance.GetLocalSettingDefault(GameType.None, setting, 0);
 			// Queues the stored value, or 0 when nothing is stored, so the shown default is also
 			// written back even if the player never presses a button.
-			FlowController.instance.QueueProperty(GameType.None, setting, currentIndex, -10);
+			FlowController.instance.QueueProperty(GameType.None, setting, currentIndex, FlowController.InvalidIndex);
 
 			MarkButton(currentIndex);
         }
@@ -105,7 +105,7 @@ public class IconListUi : MonoBehaviour
 				setting = FlowController.LocalSettingInt.PlayerColor;
 			}
 
-			FlowController.instance.QueueProperty(GameType.None, setting, index, -10);
+			FlowController.instance.QueueProperty(GameType.None, setting, index, FlowController.InvalidIndex);
 		}
     }
 }

@@ -46,7 +46,7 @@ public class RegionListUi : MonoBehaviour
 				GameType.None,
 				FlowController.LocalSettingString.Region,
 				string.Empty,
-				-10
+				FlowController.InvalidIndex
 			);
 			MarkButton(current);
 		}
@@ -67,6 +67,6 @@ public class RegionListUi : MonoBehaviour
     {
 		MarkButton(buttonName);
 		// Stores the token, not the display name.
-		FlowController.instance.QueueProperty(GameType.None, FlowController.LocalSettingString.Region, buttonName, -10);
+		FlowController.instance.QueueProperty(GameType.None, FlowController.LocalSettingString.Region, buttonName, FlowController.InvalidIndex);
     }
 }

@@ -114,7 +114,7 @@ public class ScreenUI_Menu : ScreenUI
             case "frame":
                 bool is60Frames = _sixtyFrames.Toggle();
                 _frameToggleUi.SetEnabled(is60Frames, false);
-                FlowController.instance.QueueProperty<int>(GameType.None, FlowController.LocalSettingInt.Frames, (is60Frames ? 1 : 0), -10);
+                FlowController.instance.QueueProperty<int>(GameType.None, FlowController.LocalSettingInt.Frames, (is60Frames ? 1 : 0), FlowController.InvalidIndex);
                 break;
 
             case "sound":
@@ -122,7 +122,7 @@ public class ScreenUI_Menu : ScreenUI
                 bool turnOn = AudioListener.volume < 1f;
                 AudioListener.volume = (turnOn ? 1 : 0);
                 _soundToggleUi.SetEnabled(turnOn, false);
-                FlowController.instance.QueueProperty<int>(GameType.None, FlowController.LocalSettingInt.Mute, (turnOn ? 1 : 0), -10);
+                FlowController.instance.QueueProperty<int>(GameType.None, FlowController.LocalSettingInt.Mute, (turnOn ? 1 : 0), FlowController.InvalidIndex);
                 break;
 
             case "game":
@@ -132,7 +132,7 @@ public class ScreenUI_Menu : ScreenUI
             case "leader":
                 // Setting the driver name to empty passes leadership on. Who takes it over is
                 // decided where the property is handled.
-                FlowController.instance.QueueProperty<string>(GameType.None, FlowController.SettingString.DriverName, string.Empty, -10);
+                FlowController.instance.QueueProperty<string>(GameType.None, FlowController.SettingString.DriverName, string.Empty, FlowController.InvalidIndex);
                 break;
 
             case "leave":

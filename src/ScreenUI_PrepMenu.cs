@@ -164,13 +164,13 @@ public class ScreenUI_PrepMenu : ScreenUI
             case GameType.Verboten:
             case GameType.Categories:
             case GameType.Sketch:
-                FlowController.instance.QueueProperty<int>(game, FlowController.LocalSettingInt.DefaultTimer, timer, -10);
-                FlowController.instance.QueueProperty<int>(game, FlowController.LocalSettingInt.DefaultStartIndex, startIndex, -10);
-                FlowController.instance.QueueProperty<int>(game, FlowController.LocalSettingInt.DefaultSeed, randSeed, -10);
+                FlowController.instance.QueueProperty<int>(game, FlowController.LocalSettingInt.DefaultTimer, timer, FlowController.InvalidIndex);
+                FlowController.instance.QueueProperty<int>(game, FlowController.LocalSettingInt.DefaultStartIndex, startIndex, FlowController.InvalidIndex);
+                FlowController.instance.QueueProperty<int>(game, FlowController.LocalSettingInt.DefaultSeed, randSeed, FlowController.InvalidIndex);
                 break;
 
             case GameType.Dice:
-                FlowController.instance.QueueProperty<int>(game, FlowController.LocalSettingInt.DefaultStartIndex, startIndex, -10);
+                FlowController.instance.QueueProperty<int>(game, FlowController.LocalSettingInt.DefaultStartIndex, startIndex, FlowController.InvalidIndex);
                 break;
 
             case GameType.Dadgummit:

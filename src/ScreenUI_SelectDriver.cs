@@ -101,7 +101,7 @@ public class ScreenUI_SelectDriver : ScreenUI
         // We have the ID of a player to pass through
         FlowController.instance.SetFlow(FlowController.Flow.GameSelect, true);
 
-        // The id -10 is the same one used for room-wide values elsewhere in these screens.
-        FlowController.instance.QueueProperty<string>(GameType.None, FlowController.SettingString.DriverName, buttonName, -10);
+        // InvalidIndex is the same index used for room-wide values elsewhere in these screens.
+        FlowController.instance.QueueProperty<string>(GameType.None, FlowController.SettingString.DriverName, buttonName, FlowController.InvalidIndex);
     }
 }

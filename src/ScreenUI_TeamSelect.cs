@@ -61,27 +61,27 @@ public class ScreenUI_TeamSelect : ScreenUI
             {
                 case GameType.Verboten:
                 
-                _teams.Add(new TeamData("Cluer", "Get someone to say the word without using any Verboten words", 1));
+                _teams.Add(new TeamData("Cluer", "Get someone to say the word without using any Verboten words", (int)VerbotenFlow.Team.Cluer));
 
                 // Offline play has no separate guesser, so buzzers use a different key from the
                 // online buzzer.
                 if (FlowController.instance.isOfflineMode)
                 {
-                    _teams.Add(new TeamData("Buzzer", "Watch out for any utterances of Verboten words", 3));
+                    _teams.Add(new TeamData("Buzzer", "Watch out for any utterances of Verboten words", (int)VerbotenFlow.Team.BuzzerLocal));
                 }
                 else
                 {
-                    _teams.Add(new TeamData("Buzzer", "Watch out for any utterances of Verboten words", 2));
-                    _teams.Add(new TeamData("Guesser", "Figure out what word is being described", 4));
+                    _teams.Add(new TeamData("Buzzer", "Watch out for any utterances of Verboten words", (int)VerbotenFlow.Team.Buzzer));
+                    _teams.Add(new TeamData("Guesser", "Figure out what word is being described", (int)VerbotenFlow.Team.Spectator));
                 }
 
-                _teams.Add(new TeamData("Shared", "The Cluer and Buzzer are in the same physical location", 5));
+                _teams.Add(new TeamData("Shared", "The Cluer and Buzzer are in the same physical location", (int)VerbotenFlow.Team.Shared));
                 break;
 
                 case GameType.Sketch:
                 
-                _teams.Add(new TeamData("Drawer", "Get someone to say the word by drawing out clues", 1));
-                _teams.Add(new TeamData("Guesser", "Figure out what word is being drawn", 2));
+                _teams.Add(new TeamData("Drawer", "Get someone to say the word by drawing out clues", (int)SketchFlow.Team.Drawer));
+                _teams.Add(new TeamData("Guesser", "Figure out what word is being drawn", (int)SketchFlow.Team.Spectator));
                 break;
             }
         }

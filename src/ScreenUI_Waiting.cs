@@ -86,7 +86,7 @@ public class ScreenUI_Waiting : ScreenUI
             // _quips must not be empty, or the index is out of range.
             string quip = _quips[Random.Range(0, _quips.Length)];
 
-            string driver = FlowController.instance.GetProperty<string>(GameType.None, FlowController.SettingString.DriverName, string.Empty, -10);
+            string driver = FlowController.instance.GetProperty<string>(GameType.None, FlowController.SettingString.DriverName, string.Empty, FlowController.InvalidIndex);
             _messageTextUi.text = string.Format(content, quip, driver, data.name);
         }
         else

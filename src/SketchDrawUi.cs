@@ -130,7 +130,7 @@ public class SketchDrawUi : MonoBehaviour
             if (_sketchImageUi.isPending)
             {
                 // Apply properties
-                FlowController.instance.QueueProperty<string>(GameType.Sketch, SketchFlow.SketchString.DrawingData, _sketchImageUi.Encode(), -10);
+                FlowController.instance.QueueProperty<string>(GameType.Sketch, SketchFlow.SketchString.DrawingData, _sketchImageUi.Encode(), FlowController.InvalidIndex);
             }
         }
     }

@@ -21,9 +21,9 @@ public class TimerUi : MonoBehaviour {
 
     public bool Refresh(GameType game) {
         // Start time defaults to 0 and duration to 10 when the properties are missing.
-        int startTime = FlowController.instance.GetProperty(game, GameFlow.GameInt.StartTime, 0, -10);
+        int startTime = FlowController.instance.GetProperty(game, GameFlow.GameInt.StartTime, 0, FlowController.InvalidIndex);
         int serverTime = FlowController.instance.serverTime;
-        int duration = FlowController.instance.GetProperty(game, GameFlow.GameInt.GameDuration, 10, -10);
+        int duration = FlowController.instance.GetProperty(game, GameFlow.GameInt.GameDuration, 10, FlowController.InvalidIndex);
         // Clamped so clock skew before the start shows full time and an overrun shows zero; with
         // duration 60 and elapsed 75, remaining is 0.
         int timeElapsed = Mathf.Clamp(serverTime - startTime, 0, duration);
