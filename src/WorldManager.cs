@@ -12,7 +12,7 @@ public class WorldManager : MonoBehaviour
     [SerializeField] private Light _light = null;
     [SerializeField] private BaseInterper _colorInterper = null;
 
-#pragma warning disable 0649 // Field assigned to null
+#pragma warning restore 0649 // Field assigned to null
 
     private Color _fromColor = Color.white;
     private Color _toColor = Color.white;
@@ -28,10 +28,8 @@ public class WorldManager : MonoBehaviour
     {
         //major game shift means we shift colors
         if (FlowController.Contains(FlowController.instance.SettingToKey(GameType.None,
-            FlowController.SettingInt.Game, -10), keys))
+            FlowController.SettingInt.Game, FlowController.InvalidIndex), keys))
         {
-            var screenGameSelect = ScreenManager.instance.GetScreen<ScreenUI_GameSelect>();
-            
             var gameData = FlowController.instance.gameData.GetData(FlowController.instance.GetGame());
             // Starting from the previous target gives a smooth fade from whatever colour was last
             // chosen.
