@@ -99,10 +99,8 @@ public class CardUi : PoolableUI {
     }
 
     public void SetPosition(Vector3 position, bool isFaceUp, float scaleInterp, bool instant, bool poolOnMoveEnded = false) {
-        Vector3 localPosition = position;
-
-        _moveInterperX.SetGoal(localPosition.x, instant);
-        _moveInterperY.SetGoal(localPosition.y, instant);
+        _moveInterperX.SetGoal(position.x, instant);
+        _moveInterperY.SetGoal(position.y, instant);
         _rotateInterper.SetGoal(isFaceUp ? 0 : 1, instant);
         _scaleInterper.SetGoal(scaleInterp, instant);
 

@@ -86,8 +86,7 @@ public class DicePlayerUi : PoolableUI
 		}
 		else
 		{
-            bool gameResults = FlowController.instance.dice.IsResults();
-            if (gameResults)
+            if (FlowController.instance.dice.IsResults())
             {
                 state = State.Reveal;
             }

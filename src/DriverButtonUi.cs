@@ -13,8 +13,7 @@ public class DriverButtonUi : PoolableUI
 	/// </summary>
 	public void SetPlayer(FlowController.PlayerData player) 
     {
-		string name = player.name;
-		_buttonUi.buttonName = name;
+		_buttonUi.buttonName = player.name;
 		_iconUi.Display(player, GameType.None, true, string.Empty, string.Empty);
 	}
 }

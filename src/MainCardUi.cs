@@ -57,8 +57,7 @@ public class MainCardUi : MonoBehaviour {
         FillDeck(index, instant);
 
         // Shown one-based; index 0 reads as card 1.
-        string cardCountText = string.Format(_cardCountFormatString, (index + 1));
-        _cardCountTextUi.text = cardCountText;
+        _cardCountTextUi.text = string.Format(_cardCountFormatString, (index + 1));
     }
 
     void FillDeck(int index, bool instant) {

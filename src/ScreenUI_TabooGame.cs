@@ -156,9 +156,7 @@ public class ScreenUI_TabooGame : ScreenUI
     {
         base.OnButtonPressed(buttonName);
 
-        string name = buttonName.ToLower();
-
-        switch (name)
+        switch (buttonName.ToLower())
         {
             // Two names map to each move so differently labelled buttons share one action.
             case "buzz": case "buzzed": FlowController.instance.verbotenFlow.LogVerbotenMove(VerbotenFlow.History.Lose); break;

@@ -9,8 +9,7 @@ public static class UtilsTime
 	/// </summary>
 	public static float AdjustDeltaTime(float deltaTime, GameConstants.TimeTypes timeType = GameConstants.TimeTypes.Global)
 	{
-		float retValue = deltaTime;
-		return (retValue);
+		return deltaTime;
 	}
 	#endregion
 }

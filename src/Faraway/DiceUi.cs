@@ -71,8 +71,7 @@ namespace Faraway
 
             //set new display
             Cache();
-            var adjusted = (_faceValue - 1);
-            var list = _dots[adjusted];
+            var list = _dots[_faceValue - 1];
 
             for (int i = 0; i < list.Length; i++)
             {
