@@ -29,83 +29,82 @@ public class DiceResultsUi : MonoBehaviour
 
 	public IEnumerator ExecuteResults(FlowController.PlayerData accuser, FlowController.PlayerData wager, List<DicePlayerUi> playerUis) 
     {
-		int colorIndex = FlowController.instance.GetProperty<int>(GameType.None, FlowController.SettingInt.PlayerColor, 0, wager.id);
+		int wagererColorIndex = FlowController.instance.GetProperty<int>(GameType.None, FlowController.SettingInt.PlayerColor, 0, wager.id);
 		string wagererName = wager.name;
 		bool isWagerer = wager.id == FlowController.instance.playerId;
 		if (isWagerer) 
         {
 			wagererName = "You";
 		}
-		wagererName = FlowController.instance.iconData.Colorize(wagererName, colorIndex, true);
-		int colorIndex2 = FlowController.instance.GetProperty<int>(GameType.None, FlowController.SettingInt.PlayerColor, 0, accuser.id);
-		string accusererName = accuser.name;
-		bool isAccuserer = accuser.id == FlowController.instance.playerId;
-		if (isAccuserer) 
+		wagererName = FlowController.instance.iconData.Colorize(wagererName, wagererColorIndex, true);
+		int accuserColorIndex = FlowController.instance.GetProperty<int>(GameType.None, FlowController.SettingInt.PlayerColor, 0, accuser.id);
+		string accuserName = accuser.name;
+		bool isAccuser = accuser.id == FlowController.instance.playerId;
+		if (isAccuser) 
         {
-			accusererName = "You";
+			accuserName = "You";
 		}
-		accusererName = FlowController.instance.iconData.Colorize(accusererName, colorIndex2, true);
-		string str = string.Format("{0} calls LIAR on...", accusererName);
-		if (isAccuserer) 
+		accuserName = FlowController.instance.iconData.Colorize(accuserName, accuserColorIndex, true);
+		string headerText = string.Format("{0} calls LIAR on...", accuserName);
+		if (isAccuser) 
         {
-			str = string.Format("{0} called LIAR on...", accusererName);
+			headerText = string.Format("{0} called LIAR on...", accuserName);
 		}
-		_wagerHeaderTextUi.text = str;
+		_wagerHeaderTextUi.text = headerText;
 		FlowController.instance.dice.GetWagerById(wager.id, out var wagerCount, out var dieValue);
-		string @string = "<b>{0}'s</b> Wager";
+		string wagerNameFormat = "<b>{0}'s</b> Wager";
 		if (isWagerer) 
         {
-			@string = "<b>Your</b> Wager";
+			wagerNameFormat = "<b>Your</b> Wager";
 		}
-		_wagerPlayerIconUi.nameFormatString = @string;
+		_wagerPlayerIconUi.nameFormatString = wagerNameFormat;
 		_wagerPlayerIconUi.Display(wager, GameType.Dice, true, string.Empty, string.Empty);
 		_wagerPlayerUi.Display(wagerCount, dieValue);
 		// Counts matching dice across all players shown; the wager stands if that total is at
 		// least the wagered count.
-		int num = 0;
+		int matchCount = 0;
 		for (int i = 0; i < playerUis.Count; i++) 
         {
-			num += playerUis[i].MarkMatches(dieValue);
+			matchCount += playerUis[i].MarkMatches(dieValue);
 		}
-		bool flag = num >= wagerCount;
-		_resultsTotalBubbleUi.Display(num, dieValue);
-		FlowController.PlayerData playerData = null;
-		string text = string.Empty;
-		if (flag) 
+		bool isWagerMet = matchCount >= wagerCount;
+		_resultsTotalBubbleUi.Display(matchCount, dieValue);
+		FlowController.PlayerData loser = null;
+		string outcomeText = string.Empty;
+		if (isWagerMet) 
         {
-			playerData = accuser;
-			if (isAccuserer) 
+			loser = accuser;
+			if (isAccuser) 
             {
 				// "lose" matches the second-person "You".
-				text = string.Format("The wager was met!\n<b>{0}</b> lose a die for falsely accusing <b>{1}</b>.", accusererName, wagererName);
+				outcomeText = string.Format("The wager was met!\n<b>{0}</b> lose a die for falsely accusing <b>{1}</b>.", accuserName, wagererName);
 			}
 			else if (isWagerer) 
             {
-				string str2 = FlowController.instance.iconData.Colorize("you", colorIndex, true);
-				text = string.Format("The wager was met!\n<b>{0}</b> loses a die for falsely accusing <b>{1}</b>.", accusererName, str2);
+				string colorizedYou = FlowController.instance.iconData.Colorize("you", wagererColorIndex, true);
+				outcomeText = string.Format("The wager was met!\n<b>{0}</b> loses a die for falsely accusing <b>{1}</b>.", accuserName, colorizedYou);
 			} 
             else 
             {
-				text = string.Format("The wager was met!\n<b>{0}</b> loses a die for falsely accusing <b>{1}</b>.", accusererName, wagererName);
+				outcomeText = string.Format("The wager was met!\n<b>{0}</b> loses a die for falsely accusing <b>{1}</b>.", accuserName, wagererName);
 			}
 		} 
         else 
         {
-			playerData = wager;
+			loser = wager;
 			if (isWagerer) 
             {
-				text = string.Format("The wager was a bluff!\n<b>{0}</b> lose a die for getting caught in a lie.", wagererName);
+				outcomeText = string.Format("The wager was a bluff!\n<b>{0}</b> lose a die for getting caught in a lie.", wagererName);
 			} 
             else 
             {
-				text = string.Format("The wager was a bluff!\n<b>{0}</b> loses a die for getting caught in a lie.", wagererName);
+				outcomeText = string.Format("The wager was a bluff!\n<b>{0}</b> loses a die for getting caught in a lie.", wagererName);
 			}
 		}
-		_outcomeTextUi.text = text;
+		_outcomeTextUi.text = outcomeText;
 		// Only the player losing a die gets the continue control.
-		bool flag2 = playerData.id == FlowController.instance.playerId;
-		_resultsContinueEnableHandle.SetActive(flag2);
-        _losingId = playerData.id;
+		_resultsContinueEnableHandle.SetActive(loser.id == FlowController.instance.playerId);
+        _losingId = loser.id;
         // Re-checks the last offline list against the new loser, so an already-offline loser can
         // be skipped at once.
         RefreshForceSkip(_lastOfflineList);

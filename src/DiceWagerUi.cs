@@ -64,14 +64,14 @@ public class DiceWagerUi : MonoBehaviour
 
 	private void SetBase(int count, int maxCount, int die, FlowController.PlayerData currentPlayer) 
     {
-		string @string = "<b>Your</b> Wager";
+		string nameFormat = "<b>Your</b> Wager";
 		string text = "Raise";
 		if (!_hasPrevious) 
         {
-			@string = "<b>Your</b> Opening Wager";
+			nameFormat = "<b>Your</b> Opening Wager";
 			text = "Set";
 		}
-		_currentPlayerIconUi.nameFormatString = @string;
+		_currentPlayerIconUi.nameFormatString = nameFormat;
 		_currentPlayerIconUi.Display(currentPlayer, GameType.Dice, true, string.Empty, string.Empty);
 		_submitButtonUi.SetText(text);
 		_originalCount = count;

@@ -96,10 +96,10 @@ public class PlayerIconUi : PoolableUI
             { playerName = "You"; }
             // The format needs {0} for the name; a format with a higher index like {1} throws
             // here.
-            var nameFormat = string.Format(_nameFormatString, playerName);
+            var formattedName = string.Format(_nameFormatString, playerName);
             for (int i = 0; i < _nameTextUis.Length; i++)
             {
-                _nameTextUis[i].text = nameFormat;
+                _nameTextUis[i].text = formattedName;
             }
             // Cached so other UI can reuse the shown name (including "You") without re-reading
             // properties.

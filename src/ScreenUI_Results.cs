@@ -98,15 +98,15 @@ public class ScreenUI_Results : ScreenUI
 
             // Each history entry is matched to the card at the same position, and its word is
             // appended to the bucket for that outcome, comma separated.
-            List<VerbotenFlow.History> _history = FlowController.instance.verbotenFlow.history;
-            for (int i = 0; i < _history.Count; i++)
+            List<VerbotenFlow.History> history = FlowController.instance.verbotenFlow.history;
+            for (int i = 0; i < history.Count; i++)
             {
                 VerbotenCardData data = FlowController.instance.verbotenFlow.GetCardData(i);
                 if (data != null)
                 {
                     // The history enum value is used as the array index, so cards has one slot per
                     // History value.
-                    int index = (int)_history[i];
+                    int index = (int)history[i];
                     if (!string.IsNullOrEmpty(cards[index]))
                     {
                         cards[index] += ", ";
@@ -119,9 +119,9 @@ public class ScreenUI_Results : ScreenUI
             string extra = string.Empty;
             // When fewer cards were played than the round allows, the card at the next position
             // was dealt but not resolved, and is shown as the final card.
-            if (_history.Count < VerbotenFlow.MaxCardsPerRound)
+            if (history.Count < VerbotenFlow.MaxCardsPerRound)
             {
-                VerbotenCardData data = FlowController.instance.verbotenFlow.GetCardData(_history.Count);
+                VerbotenCardData data = FlowController.instance.verbotenFlow.GetCardData(history.Count);
                 if (data != null)
                 {
                     extra = data.word;
@@ -285,8 +285,7 @@ public class ScreenUI_Results : ScreenUI
             // The winner keeps all dice when their count reaches the total from GetDieCount(); for
             // example 5 of 5 reads "with all 5 dice remaining".
             bool hasAllDice = dieCount >= maxDice;
-            string sub = string.Format("{0} wins, with {2}{1} dice remaining.", winnerNames, dieCount, (hasAllDice) ? "<b>all</b> " : "");
-            _bodyTextUi.text = sub;
+            _bodyTextUi.text = string.Format("{0} wins, with {2}{1} dice remaining.", winnerNames, dieCount, (hasAllDice) ? "<b>all</b> " : "");
         }
         else
         {
@@ -321,13 +320,13 @@ public class ScreenUI_Results : ScreenUI
         // Match histories to card names
         string[] cards = new string[UtilsMath.Size<SketchFlow.History>()];
 
-        List<SketchFlow.History> _history = FlowController.instance.sketch.history;
-        for (int i = 0; i < _history.Count; i++)
+        List<SketchFlow.History> history = FlowController.instance.sketch.history;
+        for (int i = 0; i < history.Count; i++)
         {
             WordData data = FlowController.instance.sketch.GetCardData(i);
             if (data != null)
             {
-                int index = (int)_history[i];
+                int index = (int)history[i];
                 if (!string.IsNullOrEmpty(cards[index]))
                 {
                     cards[index] += ", ";
@@ -338,9 +337,9 @@ public class ScreenUI_Results : ScreenUI
 
         // Extra card name, if available
         string extra = string.Empty;
-        if (_history.Count < SketchFlow.MaxCardsPerRound)
+        if (history.Count < SketchFlow.MaxCardsPerRound)
         {
-            WordData data = FlowController.instance.sketch.GetCardData(_history.Count);
+            WordData data = FlowController.instance.sketch.GetCardData(history.Count);
             if (data != null)
             {
                 extra = data.word;
