@@ -173,10 +173,10 @@ public class SketchFlow : GameFlow
 		}
 
 		// Build
-		string devString = Get(SketchString.History, string.Empty);
-		for (var i = 0; i < devString.Length; i++)
+		string historyString = Get(SketchString.History, string.Empty);
+		for (var i = 0; i < historyString.Length; i++)
 		{
-			History card = CharToHistory(devString[i]);
+			History card = CharToHistory(historyString[i]);
 			_history.Add(card);
 			// A character outside the History range gives an out-of-range index here and throws.
 			_historyCounts[(int)card]++;
@@ -204,7 +204,7 @@ public class SketchFlow : GameFlow
 		// when the coroutine ends.
 		yield return www.SendWebRequest();
 
-		ValidatePostData(www, out string error_message, out bool isError);
+		ValidatePostData(www, out string dataOrError, out bool isError);
 
 		if (isError)
 		{
@@ -217,10 +217,10 @@ public class SketchFlow : GameFlow
 		}
 		else
 		{
-			List<string> decks = new List<string>();
+			List<string> cards = new List<string>();
 			// The second out value from ValidatePostData carries the response body on success and
 			// is read as one card per line.
-			var reader = new StringReader(error_message);
+			var reader = new StringReader(dataOrError);
 			while (true)
 			{
 				string line = reader.ReadLine();
@@ -230,15 +230,15 @@ public class SketchFlow : GameFlow
 					break;
 				}
 
-				decks.Add(line);
+				cards.Add(line);
 			}
 
 			//Set!
-			for (int i = 0; i < decks.Count; i++)
+			for (int i = 0; i < cards.Count; i++)
 			{
-				// Only the received lines are written; slots past decks.Count keep whatever was
+				// Only the received lines are written; slots past cards.Count keep whatever was
 				// there, which OnClearKeys sets empty.
-				Set(SketchString.WordData, decks[i], i);
+				Set(SketchString.WordData, cards[i], i);
 			}
 
 			//Let players know!
@@ -271,7 +271,7 @@ public class SketchFlow : GameFlow
 			using UnityWebRequest www = GeneratePostFlag(wordData.id, isFlag);
 			yield return www.SendWebRequest();
 
-			ValidatePostData(www, out string error_message, out isError, false);
+			ValidatePostData(www, out string dataOrError, out isError, false);
 		}
 
 
@@ -329,24 +329,24 @@ public class SketchFlow : GameFlow
 		return result;
 	}
 
-	public void GetResults(out int score, out string cluerNames, out List<int> winningIds)
+	public void GetResults(out int score, out string drawerNames, out List<int> winningIds)
 	{
 		score = GetRoundScore();
 
-		cluerNames = string.Empty;
+		drawerNames = string.Empty;
 		winningIds = new List<int>();
 		List<FlowController.PlayerData> players = FlowController.instance.GetPlayers();
 		for (var i = 0; i < players.Count; i++)
 		{
-			bool isCluer = false;
+			bool isDrawer = false;
 			int playerId = players[i].id;
 			Team team = (Team)Get(FlowController.SettingInt.Team, (int)Team.None, playerId);
 			if (team == Team.Drawer)
 			{
-				isCluer = true;
+				isDrawer = true;
 			}
 
-			if (isCluer)
+			if (isDrawer)
 			{
 				// Update total score
 				int totalScore = Get(FlowController.SettingInt.TotalScore, 0, playerId);
@@ -358,14 +358,14 @@ public class SketchFlow : GameFlow
 					Set(FlowController.SettingInt.LastestScore, score, playerId);
 				}
 
-				// List cluers
+				// List drawers
 				string playerName = players[i].name;
-				if (!string.IsNullOrEmpty(cluerNames))
+				if (!string.IsNullOrEmpty(drawerNames))
 				{
-					cluerNames += ", ";
+					drawerNames += ", ";
 				}
-				int color = FlowController.instance.GetProperty(GameType.None, FlowController.SettingInt.PlayerColor, 0, playerId);
-				cluerNames += FlowController.instance.iconData.Colorize(playerName, color, true);
+				int colorIndex = FlowController.instance.GetProperty(GameType.None, FlowController.SettingInt.PlayerColor, 0, playerId);
+				drawerNames += FlowController.instance.iconData.Colorize(playerName, colorIndex, true);
 
 				// List winner
 				if (score > 0)

@@ -180,10 +180,10 @@ public class VerbotenFlow : GameFlow
 		}
 
 		// Build
-		string devString = Get(VerbotenString.History, string.Empty);
-		for (var i = 0; i < devString.Length; i++)
+		string historyString = Get(VerbotenString.History, string.Empty);
+		for (var i = 0; i < historyString.Length; i++)
 		{
-			History card = CharToHistory(devString[i]);
+			History card = CharToHistory(historyString[i]);
 			_history.Add(card);
 			// A char outside the History range makes this index throw.
 			_historyCounts[(int)card]++;
@@ -209,7 +209,7 @@ public class VerbotenFlow : GameFlow
 		using UnityWebRequest www = GeneratePostData(index, seed, MaxCardsPerRound);
 		yield return www.SendWebRequest();
 
-		ValidatePostData(www, out string error_message, out bool isError);
+		ValidatePostData(www, out string dataOrError, out bool isError);
 
 		if (isError)
 		{
@@ -223,9 +223,9 @@ public class VerbotenFlow : GameFlow
 		else
 		{
 
-			List<string> decks = new List<string>();
+			List<string> cards = new List<string>();
 			// On success this string holds the response body, one card per line.
-			var reader = new StringReader(error_message);
+			var reader = new StringReader(dataOrError);
 			while (true)
 			{
 				string line = reader.ReadLine();
@@ -235,13 +235,13 @@ public class VerbotenFlow : GameFlow
 					break;
 				}
 
-				decks.Add(line);
+				cards.Add(line);
 			}
 
 			//Set!
-			for (int i = 0; i < decks.Count; i++)
+			for (int i = 0; i < cards.Count; i++)
 			{
-				Set(VerbotenString.CardData, decks[i], i);
+				Set(VerbotenString.CardData, cards[i], i);
 			}
 
 			//Let players know!
@@ -272,7 +272,7 @@ public class VerbotenFlow : GameFlow
 			using UnityWebRequest www = GeneratePostFlag(wordData.id, isFlag);
 			yield return www.SendWebRequest();
 
-			ValidatePostData(www, out string error_message, out isError, false);
+			ValidatePostData(www, out string dataOrError, out isError, false);
 		}
 
 
@@ -370,8 +370,8 @@ public class VerbotenFlow : GameFlow
 				{
 					cluerNames += ", ";
 				}
-				int color = FlowController.instance.GetProperty(GameType.None, FlowController.SettingInt.PlayerColor, 0, playerId);
-				cluerNames += FlowController.instance.iconData.Colorize(playerName, color, true);
+				int colorIndex = FlowController.instance.GetProperty(GameType.None, FlowController.SettingInt.PlayerColor, 0, playerId);
+				cluerNames += FlowController.instance.iconData.Colorize(playerName, colorIndex, true);
 
 				// List winner
 				if (score > 0)
