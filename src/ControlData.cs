@@ -114,16 +114,16 @@ public abstract class ControlData
     }
 
     /// <summary>
-    /// Up still counts as down on the release update. A non-negative maxDuration also requires the
+    /// Up still counts as down on the release update. A non-negative minDuration also requires the
     /// held time to be at least that value.
     /// </summary>
-    public bool IsDown(float maxDuration = -1f)
+    public bool IsDown(float minDuration = -1f)
     {
         bool result = controlState != ControlStates.None;
         if (result &&
-            maxDuration >= 0f)
+            minDuration >= 0f)
         {
-            result = _controlDuration >= maxDuration;
+            result = _controlDuration >= minDuration;
         }
         return result;
     }

@@ -113,11 +113,11 @@ public class ControllerGamepad : MonoBehaviour, IController
 	#region Internal
 	private float GetAxisValue(ControllerManager.JoystickTypes joystickType, bool isHorizontal)
 	{
-		string controller = _xJoystickTypesToKeyCodes[((int)joystickType)];
+		string axisName = _xJoystickTypesToKeyCodes[((int)joystickType)];
 		if (!isHorizontal)
-			controller = _yJoystickTypesToKeyCodes[((int)joystickType)];
+			axisName = _yJoystickTypesToKeyCodes[((int)joystickType)];
 
-		float result = Input.GetAxisRaw(controller);
+		float result = Input.GetAxisRaw(axisName);
 		// The curve reshapes only the size and the sign is put back after, so the curve only needs
 		// to cover 0 to 1. For example, a raw -0.5 that the curve maps to 0.25 comes out as -0.25.
 		float magnitude = UtilsMath.EvaluateCurve(Mathf.Abs(result), joystickSmoothingCurve);

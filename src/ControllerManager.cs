@@ -169,12 +169,12 @@ public class ControllerManager : MonoBehaviour
         return result;
     }
 
-    public bool GetControl(ControlTypes type, float maxDuration)
+    public bool GetControl(ControlTypes type, float minDuration)
     {
         bool result = false;
         for (int i = 0; i < controllers.Length; i++)
         {
-            result |= controllers[i].GetControlData(type).IsDown(maxDuration);
+            result |= controllers[i].GetControlData(type).IsDown(minDuration);
         }
         return result;
     }
@@ -223,7 +223,7 @@ public class ControllerManager : MonoBehaviour
                 // keep the first one found. Example: stick (0.9, 0.3) scores 0.95 for (1,0) and
                 // 0.89 for (1,1), so it snaps to (1,0).
                 Vector2 closestGuess = Vector2.right;
-                Vector2 normTaxis = joystickLeftAxis.normalized;
+                Vector2 normalizedAxis = joystickLeftAxis.normalized;
                 for (int x = -1; x <= 1; x++)
                 {
                     for (int y = -1; y <= 1; y++)
@@ -231,7 +231,7 @@ public class ControllerManager : MonoBehaviour
                         if (!(x == 0 && y == 0))
                         {
                             Vector2 dpadGuess = new Vector2(x, y);
-                            float currentDot = Vector2.Dot(dpadGuess.normalized, normTaxis);
+                            float currentDot = Vector2.Dot(dpadGuess.normalized, normalizedAxis);
                             if (currentDot > closest)
                             {
                                 closest = currentDot;

@@ -245,13 +245,13 @@ public class CustomButtonUI : Poolable, IPointerEnterHandler, IPointerExitHandle
 				// turns (1, 1, 1, 0.5) into (0.8, 0.8, 0.8, 0.5).
 				if (pressedDarkenFactor < 1)
 				{
-					float abuttonColor = newButtonColor.a;
+					float buttonAlpha = newButtonColor.a;
 					newButtonColor *= pressedDarkenFactor;
-					newButtonColor.a = abuttonColor;
+					newButtonColor.a = buttonAlpha;
 
-					float asymbolColor = newSymbolColor.a;
+					float symbolAlpha = newSymbolColor.a;
 					newSymbolColor *= pressedDarkenFactor;
-					newSymbolColor.a = asymbolColor;
+					newSymbolColor.a = symbolAlpha;
 				}
 			}
 
