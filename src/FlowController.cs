@@ -321,8 +321,8 @@ public class FlowController : MonoBehaviour
         if (_enumHashLookup.TryGetValue(enumValue.GetType().Name, out lookup))
         {
             string prefix = ((int)game).ToString();
-            string iteration = Convert.ToInt32(enumValue).ToString("D2");
-            retValue = prefix + lookup + iteration;
+            string enumDigits = Convert.ToInt32(enumValue).ToString("D2");
+            retValue = prefix + lookup + enumDigits;
             // An index is appended without padding or a separator, so the keys stay unique only
             // while the other parts keep the same width.
             if (index != InvalidIndex)
@@ -361,12 +361,12 @@ public class FlowController : MonoBehaviour
             _localValues[key] = val;
             // Only string and int values persist to PlayerPrefs; other types stay in memory for
             // this session. A null val throws here.
-            Type _type = val.GetType();
-            if (_type == typeof(string))
+            Type valueType = val.GetType();
+            if (valueType == typeof(string))
             {
                 PlayerPrefs.SetString(key, val as string);
             }
-            else if (_type == typeof(int))
+            else if (valueType == typeof(int))
             {
                 PlayerPrefs.SetInt(key, Convert.ToInt32(val));
             }
@@ -416,13 +416,13 @@ public class FlowController : MonoBehaviour
         string key = SettingToKey(game, enumVal, index);
         if (IsLocalProperty(enumVal) == true)
         {
-            object _obj;
-            retBool = _localValues.TryGetValue(key, out _obj);
+            object storedValue;
+            retBool = _localValues.TryGetValue(key, out storedValue);
             // A stored value of a different type is reported as found (true) but comes back as
             // default(T).
-            if (retBool == true && _obj is T)
+            if (retBool == true && storedValue is T)
             {
-                retValue = (T)_obj;
+                retValue = (T)storedValue;
             }
             else
             {
@@ -438,8 +438,8 @@ public class FlowController : MonoBehaviour
     private bool IsLocalProperty(Enum enumVal)
     {
         bool retValue = false;
-        Type _type = enumVal.GetType();
-        if (_type == typeof(LocalSettingString) || _type == typeof(LocalSettingInt))
+        Type enumType = enumVal.GetType();
+        if (enumType == typeof(LocalSettingString) || enumType == typeof(LocalSettingInt))
         {
             retValue = true;
         }
@@ -791,7 +791,7 @@ public class FlowController : MonoBehaviour
     /// </summary>
     private void OnPhotonPlayersChanged()
     {
-        bool isDriverMissing = false;
+        bool hasPlayerListChanged = false;
 
         // Easier to compare integers
         List<int> ids = new List<int>();
@@ -810,11 +810,11 @@ public class FlowController : MonoBehaviour
             int idHash = PlayerNameToHash(PhotonManager.instance.players[loop].NickName);
             ids.Add(idHash);
 
-            // The name says driver, but the flag is set by any join or leave; it triggers a
-            // rebuild of the list and a fresh driver check.
+            // Any join or leave sets the flag; it triggers a rebuild of the list and a fresh
+            // driver check.
             if (oldIds.Contains(idHash) == false)
             {
-                isDriverMissing = true;
+                hasPlayerListChanged = true;
             }
         }
 
@@ -822,12 +822,12 @@ public class FlowController : MonoBehaviour
         {
             if (ids.Contains(oldIds[loop]) == false)
             {
-                isDriverMissing = true;
+                hasPlayerListChanged = true;
                 break;
             }
         }
 
-        if (isDriverMissing == true)
+        if (hasPlayerListChanged == true)
         {
             // Refresh Player Names (Also will help us pickup PlayerPrefs for local player)
             _livePlayers.Clear();

@@ -259,9 +259,9 @@ public abstract class GridData : ScriptableObject
         _grid = new GridCellData[width, height];
     }
 
-    public bool SetGridValue(Vector2 positition, GridCellData cellData)
+    public bool SetGridValue(Vector2 position, GridCellData cellData)
     {
-        return SetGridValue((int)positition.x, (int)positition.y, cellData);
+        return SetGridValue((int)position.x, (int)position.y, cellData);
     }
 
     /// <summary>
@@ -278,9 +278,9 @@ public abstract class GridData : ScriptableObject
         return wasSet;
     }
 
-    public GridCellData ReadGridValue(Vector2 positition)
+    public GridCellData ReadGridValue(Vector2 position)
     {
-        return ReadGridValue((int)positition.x, (int)positition.y);
+        return ReadGridValue((int)position.x, (int)position.y);
     }
 
     /// <summary>

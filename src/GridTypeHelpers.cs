@@ -11,13 +11,13 @@ public static class GridTypeHelpers
         GridTypes type = GridTypes.SIZE;
         while (GridTypes.SIZE == type)
         {
-            int _typeFilter = Random.Range(0, (int) GridTypes.SIZE);
-            switch ((GridTypes) _typeFilter)
+            int typeIndex = Random.Range(0, (int) GridTypes.SIZE);
+            switch ((GridTypes) typeIndex)
             {
                 case GridTypes.Default:
                 case GridTypes.Block:
                 case GridTypes.BlockDouble:
-                    type = (GridTypes) _typeFilter;
+                    type = (GridTypes) typeIndex;
                     break;
             }
         }

@@ -183,16 +183,16 @@ public class LocalDataManager : MonoBehaviour
         SetInt(key + ARRAY_2D_WIDTH_SUFFIX, width, filename);
 
         int totalCount = width * height;
-        int[] ballOnAStick = new int[totalCount];
-        for (int y = 0; y < width; y++)
+        int[] flatVals = new int[totalCount];
+        for (int x = 0; x < width; x++)
         {
-            for (int x = 0; x < height; x++)
+            for (int y = 0; y < height; y++)
             {
-                int index = Vector2ToIndex(new Vector2Int(y, x), width);
-                ballOnAStick[index] = vals[y, x];
+                int index = Vector2ToIndex(new Vector2Int(x, y), width);
+                flatVals[index] = vals[x, y];
             }
         }
-        SetIntArray(key, ballOnAStick, maxValLength, filename);
+        SetIntArray(key, flatVals, maxValLength, filename);
     }
 
     private int Vector2ToIndex(Vector2Int position, int width)
@@ -581,9 +581,9 @@ public class LocalDataManager : MonoBehaviour
     {
         for (int i = 0; i < _pendingChanges.Count; i++)
         {
-            string filepath = _pendingChanges[i];
-            string fullFilename = FullFilename(filepath);
-            Dictionary<string, string> dictionary = GetDictionary(filepath);
+            string filename = _pendingChanges[i];
+            string fullFilename = FullFilename(filename);
+            Dictionary<string, string> dictionary = GetDictionary(filename);
 
             if (dictionary == null)
             {

@@ -410,21 +410,21 @@ public class PhotonManager : MonoBehaviourPunCallbacks
 		return keys;
 	}
 
-	private object GetRoomProperty(string hash)
+	private object GetRoomProperty(string key)
 	{
 		object result = null;
 
 		if (inRoom)
 		{
 			// Missing keys read as null, in a room or offline alike.
-			if (!PhotonNetwork.CurrentRoom.CustomProperties.TryGetValue(hash, out result))
+			if (!PhotonNetwork.CurrentRoom.CustomProperties.TryGetValue(key, out result))
 			{
 				result = null;
 			}
 		}
 		else
 		{
-			if (!_localProperties.TryGetValue(hash, out result))
+			if (!_localProperties.TryGetValue(key, out result))
 			{
 				result = null;
 			}
@@ -433,16 +433,16 @@ public class PhotonManager : MonoBehaviourPunCallbacks
 		return result;
 	}
 
-	public bool GetRoomProperty<T>(string hash, out T ret)
+	public bool GetRoomProperty<T>(string key, out T ret)
 	{
-		var temp = GetRoomProperty(hash);
+		var value = GetRoomProperty(key);
 		var got  = false;
 		ret = default(T);
 		// Returns false and default(T) when the key is missing or its value has another type; no
 		// conversion happens, so an int stored value does not read as long.
-		if (temp is T)
+		if (value is T)
 		{
-			ret = (T)temp;
+			ret = (T)value;
 			got = true;
 		}
 
