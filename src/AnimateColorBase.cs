@@ -38,9 +38,9 @@ public abstract class AnimateColorBase : MonoBehaviour {
     float animT = 0f;
 
     while (animT < fadeDuration) {
-      float adjustDuration = Mathf.Clamp( (animT/fadeDuration), 0, 1f);
-      Color toColor = Color.Lerp(fromColor, newColor, adjustDuration);
-      ApplyColor(toColor);
+      float blendT = Mathf.Clamp( (animT/fadeDuration), 0, 1f);
+      Color blendedColor = Color.Lerp(fromColor, newColor, blendT);
+      ApplyColor(blendedColor);
 
       yield return null;
 

@@ -31,12 +31,12 @@ public class CategoryDisplayElement : MonoBehaviour
 	private bool _isEnabled = true;
 	private bool _enabledFlag = false;
 
-	public void SetRound(CategoriesFlow.Rounds rounds) 
+	public void SetRound(CategoriesFlow.Rounds round) 
     {
 		bool isEnabled = false;
 		for (int i = 0; i < _validRounds.Length; i++) 
         {
-			if (rounds == _validRounds[i]) 
+			if (round == _validRounds[i]) 
             {
 				isEnabled = true;
 				break;

@@ -29,13 +29,13 @@ public class CategoryMarkUi : PoolableUI
 		_buttonUis.Clear();
 		UtilsGameObjects.Pool(_labelUis);
 		_labelUis.Clear();
-		int words = 0;
+		int wordCount = 0;
 		// Splitting on single spaces gives empty pieces for repeated spaces; normalization may
 		// turn them into null, and those are skipped and not counted.
-		string[] words2 = entry.Split(' ');
-		for (int i = 0; i < words2.Length; i++) 
+		string[] words = entry.Split(' ');
+		for (int i = 0; i < words.Length; i++) 
         {
-			string text = LocalGameConstants.NormalizeString(words2[i]);
+			string text = LocalGameConstants.NormalizeString(words[i]);
 			if (text == null) 
             {
 				continue;
@@ -50,10 +50,10 @@ public class CategoryMarkUi : PoolableUI
             {
 				AddLabel(text);
 			}
-			words++;
+			wordCount++;
 		}
 		// Shows a placeholder when nothing usable was typed.
-		if (words <= 0) 
+		if (wordCount <= 0) 
         {
 			AddLabel("---");
 		}

@@ -20,7 +20,7 @@ public class CategoryUi : PoolableUI
 	private Action<int> _onSelect = null;
 	private int _index;
 
-	public void SetCategory(int index, string category, bool isOdd, Action<int> OnSelect) 
+	public void SetCategory(int index, string category, bool isOdd, Action<int> onSelect) 
     {
 		// Shown numbers are 1-based while the stored index is 0-based.
 		_categoryNumberTextUi.text = (index + 1).ToString();
@@ -28,7 +28,7 @@ public class CategoryUi : PoolableUI
 		_inputTextUi.text = string.Empty;
 		_oddEnableHandle.SetActive(isOdd);
 		_index = index;
-		_onSelect = OnSelect;
+		_onSelect = onSelect;
 	}
 
 	public string GetEntry() 

@@ -123,10 +123,10 @@ public class InterpScale : MonoBehaviour {
       Mathf.Clamp(delta, -maxDelta, maxDelta) + maxExcess * overMaxFactor * Mathf.Sign(delta)
     ) / maxDelta;
 
-    // Calc our unmasked offset per our strength.
-    Vector3 unmaskedOffset = Vector3.Scale(scaleMask, scaleStrength) * normalized;
+    // Calc our masked offset per our strength.
+    Vector3 maskedOffset = Vector3.Scale(scaleMask, scaleStrength) * normalized;
 
     // Apply our scale to our handle.
-    scaleTransform.localScale = _originalScale + unmaskedOffset;
+    scaleTransform.localScale = _originalScale + maskedOffset;
   }
 }

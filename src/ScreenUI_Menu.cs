@@ -35,9 +35,9 @@ public class ScreenUI_Menu : ScreenUI
 
         // Despite its name, a Mute value of 1 means sound on: 1 sets volume to 1, and the "sound"
         // button stores 1 when it turns sound on.
-        bool isMuted = FlowController.instance.GetLocalSettingDefault(FlowController.LocalSettingInt.Mute, 1) == 1;
-        AudioListener.volume = (isMuted ? 1 : 0);
-        _soundToggleUi.SetEnabled(isMuted, false);
+        bool isSoundOn = FlowController.instance.GetLocalSettingDefault(FlowController.LocalSettingInt.Mute, 1) == 1;
+        AudioListener.volume = (isSoundOn ? 1 : 0);
+        _soundToggleUi.SetEnabled(isSoundOn, false);
         // Registered once in awake; the handler checks _isEnabled so a hidden menu does not
         // rebuild.
         FlowController.instance.OnRoomUpdated += OnRoomUpdated;

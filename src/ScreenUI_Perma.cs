@@ -150,8 +150,8 @@ public class ScreenUI_Perma : ScreenUI
         _popupEnableHandle.SetActive(found);
         if(found) {
             // Reads the same inverted Mute setting: 1 (sound on) shows "ON".
-            bool mute = FlowController.instance.GetLocalSettingDefault(FlowController.LocalSettingInt.Mute, 1) == 1;
-            _popupTextUi.text = string.Format(_popupFormatString, (mute ? "ON" : "OFF"));
+            bool isSoundOn = FlowController.instance.GetLocalSettingDefault(FlowController.LocalSettingInt.Mute, 1) == 1;
+            _popupTextUi.text = string.Format(_popupFormatString, (isSoundOn ? "ON" : "OFF"));
         }
     }
 }

@@ -48,12 +48,12 @@ public class SketchImageUi : MonoBehaviour {
     }
 
     void UpdateDisplay() {
-        for (int row = 0; row < _sketchData.size; row++) {
-            for (int col = 0; col < _sketchData.size; col++) {
-                bool val = _sketchData.vals[row, col];
+        for (int x = 0; x < _sketchData.size; x++) {
+            for (int y = 0; y < _sketchData.size; y++) {
+                bool val = _sketchData.vals[x, y];
                 // Buffer order comes from SketchData.VectorToIndex, so the texture layout follows
                 // whatever mapping it uses.
-                int index = _sketchData.VectorToIndex(row, col);
+                int index = _sketchData.VectorToIndex(x, y);
                 _colors[index] = val ? Color.black : Color.white;
             }
         }
@@ -111,10 +111,10 @@ public class SketchImageUi : MonoBehaviour {
     }
 
     public void ClearAll() {
-        for (int row = 0; row < _sketchData.size; row++) {
-            for (int col = 0; col < _sketchData.size; col++) {
-                if (_sketchData.vals[row, col]) {
-                    _sketchData.vals[row, col] = false;
+        for (int x = 0; x < _sketchData.size; x++) {
+            for (int y = 0; y < _sketchData.size; y++) {
+                if (_sketchData.vals[x, y]) {
+                    _sketchData.vals[x, y] = false;
                     _hasChange = true;
                 }
             }
