@@ -217,10 +217,10 @@ public class CategoriesFlow : GameFlow
             Set(CategoriesString.CategoryData, string.Empty, i);
         }
 
-        var playerstock = FlowController.instance.GetPlayers();
-        for (int pIndex = 0; pIndex < playerstock.Count; pIndex++)
+        var players = FlowController.instance.GetPlayers();
+        for (int pIndex = 0; pIndex < players.Count; pIndex++)
         {
-            var player = playerstock[pIndex];
+            var player = players[pIndex];
             int playerId = player.id;
 
             for (int i = 0; i < CategoriesPerRound; i++)

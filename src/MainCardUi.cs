@@ -35,12 +35,12 @@ public class MainCardUi : MonoBehaviour {
 
     void OnInteractUpdated(bool isInteractable) {
         if (!isInteractable) {
-            DimissActive(false);
+            DismissActive(false);
         }
     }
 
     void OnIndexUpdated(int index, bool instant) {
-        DimissActive(instant);
+        DismissActive(instant);
 
         // Filled before and after taking a card so the top card exists to draw, and the deck is
         // topped up again afterwards.
@@ -68,7 +68,7 @@ public class MainCardUi : MonoBehaviour {
         }
     }
 
-    void DimissActive(bool instant) {
+    void DismissActive(bool instant) {
         if (_activeCardUi != null) {
             // Passing true for poolOnMoveEnded makes the card pool itself once it reaches the exit
             // point.
